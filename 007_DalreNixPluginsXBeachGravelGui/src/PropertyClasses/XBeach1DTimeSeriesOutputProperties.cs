@@ -1,0 +1,3 @@
+namespace DalreNix.Plugins.XBeach.Gravel.Gui.PropertyClasses
+{
+}
