@@ -24,7 +24,6 @@ namespace DalreNix.Plugins.MorphAn.Domain
         [Obsolete("Only used for NHibernate")]
         private CombinedTransect()
         {
-            InitializeAspects();
             TransectLocation = new TransectLocation();
             // Starts empty, so no geometry is merged here; UpdateCrossShoreGeometry returns early
             // on zero children.
@@ -33,7 +32,6 @@ namespace DalreNix.Plugins.MorphAn.Domain
 
         public CombinedTransect(TransectLocation transectLocation, IEnumerable<ITransect> childTransects = null)
         {
-            InitializeAspects();
             TransectLocation = transectLocation;
             // A null childTransects argument is passed on to the EventedList constructor as is.
             Children = new EventedList<ITransect>(childTransects);
@@ -120,8 +118,6 @@ namespace DalreNix.Plugins.MorphAn.Domain
 
         private CombinedTransect(CombinedTransect combinedTransect): base(combinedTransect)
         {
-            InitializeAspects();
-
             // Children are cloned one by one, so the copy and the source share no child instances.
             Children = new EventedList<ITransect>(combinedTransect.Children.Select(c=> c.Clone()));
 

@@ -2,7 +2,6 @@ using System;
 using ObraZo.Utils.Aop;
 using ObraZo.Utils.Data;
 using ObraZo.Utils.Collections;
-using PostSharp;
 
 namespace DalreNix.Plugins.MorphAn.Domain
 {

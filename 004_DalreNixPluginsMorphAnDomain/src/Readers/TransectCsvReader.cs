@@ -36,7 +36,7 @@ namespace DalreNix.Plugins.MorphAn.Domain.Readers
             {
                 // A file with no content at all throws, while a file holding only blank or comment
                 // lines returns an empty transect.
-                CheckIfFileIsEmpty(reader);
+                CheckIfFileIsEmpty(reader, path);
 
                 // Read everything in the file and split on newline
                 var lines = File.ReadAllLines(path).Select(t => t.Trim()).ToList();
@@ -78,10 +78,10 @@ namespace DalreNix.Plugins.MorphAn.Domain.Readers
             return new Transect(coordinates);
         }
 
-        private static void CheckIfFileIsEmpty(StreamReader reader)
+        private static void CheckIfFileIsEmpty(StreamReader reader, string path)
         {
             if (reader.EndOfStream)
-                throw new FormatException(string.Format(Resources.TransectCsvReader_Error_EmptyFile, reader));
+                throw new FormatException(string.Format(Resources.TransectCsvReader_Error_EmptyFile, path));
         }
     }
 }

@@ -38,7 +38,7 @@ namespace DalreNix.Plugins.MorphAn.Domain.Utils
         /// <summary>
         /// Merges the WL and LOD transect information together
         /// </summary>
-        public static double[][] MergeTransectGeometries(IEnumerable<ITransect> transects)
+        public static double[][] MergeTransectGeometries(this IEnumerable<ITransect> transects)
         {
             // Throws on an empty sequence; only one interpolated transect may take part.
             if (!transects.Any())

@@ -1,0 +1,9 @@
+namespace ObraZo.Utils.Collections
+{
+    public enum NotifyCollectionChangeAction
+    {
+        Add,
+        Remove,
+        Replace
+    }
+}

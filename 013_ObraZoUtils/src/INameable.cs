@@ -1,0 +1,10 @@
+namespace ObraZo.Utils
+{
+    /// <summary>
+    /// An object with a name.
+    /// </summary>
+    public interface INameable
+    {
+        string Name { get; set; }
+    }
+}
