@@ -324,7 +324,7 @@ namespace DalreNix.Plugins.MorphAn.Domain
         /// <param name="x">x-coordinate to add</param>
         /// <param name="z">z-coordinate to add</param>
         /// <param name="removeDuplicates">True if duplicates x-values should be removed</param>
-        public void AddCoordinate(double x, double z, bool removeDuplicates)
+        public void AddCoordinate(double x, double z, bool removeDuplicates = true)
         {
             AddCrossShoreCoordinateArrays(new[] {x}, new[] {z}, removeDuplicates);
         }

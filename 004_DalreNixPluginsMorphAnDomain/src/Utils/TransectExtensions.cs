@@ -312,7 +312,7 @@ namespace DalreNix.Plugins.MorphAn.Domain.Utils
             return new Transect(generatedXvalues, transect.ZCoordinates.ToArray()) {Name = transect.Name};
         }
 
-        public static double CumulativeVolume(this ITransect transect, double leftBoundary, double rightBoundary, double bottomBoundary)
+        public static double CumulativeVolume(this ITransect transect, double leftBoundary, double rightBoundary, double bottomBoundary = 0)
         {
             CheckBottomBoundary(bottomBoundary, transect);
 

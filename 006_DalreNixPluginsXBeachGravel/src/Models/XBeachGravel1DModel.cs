@@ -7,7 +7,6 @@ using ObraZo.Utils.Collections.Generic;
 using DalreNix.Plugins.MorphAn.Domain;
 using DalreNix.Plugins.XBeach.Common.Models;
 using DalreNix.Plugins.XBeach.Common.Models.WaveInput;
-using PostSharp.Extensibility;
 
 namespace DalreNix.Plugins.XBeach.Gravel.Models
 {
@@ -135,10 +134,10 @@ namespace DalreNix.Plugins.XBeach.Gravel.Models
                                                                                       this.GetWaterLevel(), this.GetPeakPeriod(), this.GetWaveHeight(),
                                                                                       GridOptimizationSettings);
 
-            // Topt is set to the longest peak period over all spectra; for a non-Jonswap spectrum
+            // Topt is set to the longest peak period over all spectra; for a bimodal spectrum
             // the larger of its two periods counts, e.g. periods 8 and 12 give 12. Max throws if
             // the spectrum list is empty, so at least one spectrum must be present.
-            this.GetParameter<double>("Topt").Value = ((XBeachWaveInputList)WaveInput).SpectrumList.Max(i => i.Mode == XBeachSpectrumMode.Jonswap
+            this.GetParameter<double>("Topt").Value = ((XBeachWaveInputList)WaveInput).SpectrumList.Max(i => i.Mode == XBeachSpectrumMode.UniModal
                                                                                  ? i.WavePeriod
                                                                                  : Math.Max(i.WavePeriod, i.WavePeriod2));
         }

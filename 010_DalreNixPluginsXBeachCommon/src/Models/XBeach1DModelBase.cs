@@ -11,8 +11,6 @@ using ObraZo.Functions;
 using ObraZo.Utils.Remoting;
 using DalreNix.Plugins.XBeach.Common.Properties;
 using ObraZo.Utils.Collections.Generic;
-using DalreNix.Plugins.XBeach.Common.Output.Runup;
-using DalreNix.Plugins.XBeach.Common.Output;
 using System.Collections.Generic;
 using System;
 using ObraZo.Units.Generics;

@@ -11,10 +11,7 @@ namespace DalreNix.Plugins.XBeach.Common.Models
     using ObraZo.Shell.Core.Workflow;
     using DalreNix.Plugins.MorphAn.Domain;
     using DalreNix.Plugins.MorphAn.Domain.Utils;
-    using DalreNix.Plugins.XBeach.Common.Console;
     using DalreNix.Plugins.XBeach.Common.Models.WaveInput;
-    using DalreNix.Plugins.XBeach.Common.Simulator;
-    using DalreNix.Plugins.XBeach.Common.Utils;
     using log4net;
     using DalreNix.Plugins.XBeach.Common.Properties;
 

@@ -236,9 +236,9 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
         {
             // The level text box and its labels are usable only when the back boundary is a
             // constant water level.
-            textBoxConstantBackWaterLevel.Enabled = data != null && data.BackBoundaryType == BackBoundaryType.ConstantWaterLevel;
-            labelLevel.Enabled = data != null && data.BackBoundaryType == BackBoundaryType.ConstantWaterLevel;
-            labelMeter.Enabled = data != null && data.BackBoundaryType == BackBoundaryType.ConstantWaterLevel;
+            textBoxConstantBackWaterLevel.Enabled = data != null && data.BackBoundaryType == BackBoundaryType.Constant;
+            labelLevel.Enabled = data != null && data.BackBoundaryType == BackBoundaryType.Constant;
+            labelMeter.Enabled = data != null && data.BackBoundaryType == BackBoundaryType.Constant;
             
         }
 

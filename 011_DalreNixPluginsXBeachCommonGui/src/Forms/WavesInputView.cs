@@ -180,7 +180,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 
 			// Second-spectrum columns are editable only for double spectra; for a single spectrum
 			// they are read-only.
-			if (selectedWaveConditions == null || selectedWaveConditions.Mode == XBeachSpectrumMode.Double)
+			if (selectedWaveConditions == null || selectedWaveConditions.Mode == XBeachSpectrumMode.BiModal)
 			{
 				return false;
 			}
@@ -454,7 +454,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 		{
 			// For a double spectrum the shorter period gives the higher peak frequency, so the
 			// grid covers both peaks. Example: Tp 10 s and 8 s give fPeak 0.125 Hz.
-			double fPeak = 1/(condition.Mode == XBeachSpectrumMode.Single 
+			double fPeak = 1/(condition.Mode == XBeachSpectrumMode.UniModal 
 								? condition.WavePeriod 
 								: Math.Min(condition.WavePeriod, condition.WavePeriod2));
 

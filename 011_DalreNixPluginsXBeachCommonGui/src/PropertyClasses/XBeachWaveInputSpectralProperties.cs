@@ -12,7 +12,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.PropertyClasses
         /// Only JONSWAP counts as uni-modal; every other mode shows the second set of values as
         /// well.
         /// </summary>
-        private bool uniModal { get { return data.Mode == XBeachSpectrumMode.JONSWAP; } }
+        private bool uniModal { get { return data.Mode == XBeachSpectrumMode.UniModal; } }
 
         [Category("Spectra")]
         [DisplayName("Time")]

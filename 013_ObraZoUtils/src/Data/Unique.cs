@@ -17,10 +17,18 @@ namespace ObraZo.Utils.Data
 
         protected virtual void OnPropertyChanged(string propertyName)
         {
+            ForwardPropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Raises PropertyChanged for a change of this object or of an object that it holds.
+        /// </summary>
+        protected void ForwardPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
             var handler = PropertyChanged;
             if (handler != null)
             {
-                handler(this, new PropertyChangedEventArgs(propertyName));
+                handler(sender, e);
             }
         }
     }

@@ -4,7 +4,6 @@ using System.Drawing;
 using ObraZo.Shell.Core;
 using DalreNix.Plugins.MorphAn.Domain.Readers;
 using DalreNix.Plugins.MorphAn.Domain.Utils;
-using DalreNix.Plugins.XBeach.Common.Utils;
 using DalreNix.Plugins.XBeach.Gravel.Models;
 using log4net;
 

@@ -8,7 +8,7 @@ using ObraZo.Utils.Aop;
 using ObraZo.Utils.Collections.Generic;
 using ObraZo.Utils.Data;
 
-namespace DalreNix.Plugins.XBeach.Api.Models.WaveInput
+namespace DalreNix.Plugins.XBeach.Common.Models.WaveInput
 {
     [Entity]
     public class XBeachWaveInputList : Unique<long>, IXBeachInput, ICloneable, INameable, IProjectItemOwned
@@ -50,15 +50,15 @@ namespace DalreNix.Plugins.XBeach.Api.Models.WaveInput
                         ? ((model.StopTime - model.StartTime).TotalSeconds - waveInputSpectralAtCurrentTimeStep.Time) + 1
                         : waveInputSpectralsOrderedByTime[i + 1].Time - waveInputSpectralAtCurrentTimeStep.Time);
 
-                    // Stationary entries use WavePeriod; other modes use the smaller of the two
+                    // Unimodal entries use WavePeriod; bimodal ones use the smaller of the two
                     // periods.
-                    var conditionalWavePeriod = (waveInputSpectralAtCurrentTimeStep.Mode == WaveModel.Stationary
+                    var conditionalWavePeriod = (waveInputSpectralAtCurrentTimeStep.Mode == XBeachSpectrumMode.UniModal
                                                     ? waveInputSpectralAtCurrentTimeStep.WavePeriod
                                                     : Math.Min(
                                                         waveInputSpectralAtCurrentTimeStep.WavePeriod,
                                                         waveInputSpectralAtCurrentTimeStep.WavePeriod2));
 
-                    waveInputSpectralAtCurrentTimeStep.WriteSpectrumFile(Path.Combine(exportPath, waveFileName));
+                    waveInputSpectralAtCurrentTimeStep.WriteSpectrumFile(Path.Combine(exportPath, waveFileName), model.OverWriteModelSetup);
 
                     // Durations longer than an hour are split into whole 3600 s lines followed by
                     // one remainder line. Example: 5400 s gives one 3600 line and one 1800 line.

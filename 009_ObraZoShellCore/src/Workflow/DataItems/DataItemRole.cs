@@ -1,0 +1,9 @@
+namespace ObraZo.Shell.Core.Workflow.DataItems
+{
+    public enum DataItemRole
+    {
+        None,
+        Input,
+        Output
+    }
+}

@@ -1,0 +1,6 @@
+namespace ObraZo.Shell.Core.Workflow.DataItems
+{
+    public interface IDataItemSet : IDataItem, IDataItemOwner
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ObraZo.Functions.Generic
+{
+    public enum ExtrapolationType
+    {
+        None,
+        Constant,
+        Linear
+    }
+}

@@ -1,0 +1,9 @@
+namespace ObraZo.Functions.Generic
+{
+    public enum InterpolationType
+    {
+        None,
+        Constant,
+        Linear
+    }
+}
