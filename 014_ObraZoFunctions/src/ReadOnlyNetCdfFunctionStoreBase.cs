@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using ObraZo.Functions.Generic;
 using ObraZo.Utils.Collections.Generic;
 using ObraZo.Utils.NetCdf;
@@ -17,6 +18,11 @@ namespace ObraZo.Functions
     public abstract class ReadOnlyNetCdfFunctionStoreBase : IFunctionStore
     {
         private const double NetCdfFillDouble = 9.9692099683868690e+36;
+
+        /// <summary>
+        /// The netCDF library is not thread-safe: one file at a time is open in the process.
+        /// </summary>
+        private static readonly object NetCdfLock = new object();
 
         protected NetCdfFile netCdfFile;
 
@@ -72,7 +78,16 @@ namespace ObraZo.Functions
             {
                 return new Connection(null);
             }
-            netCdfFile = NetCdfFile.OpenExisting(Path);
+            Monitor.Enter(NetCdfLock);
+            try
+            {
+                netCdfFile = NetCdfFile.OpenExisting(Path);
+            }
+            catch
+            {
+                Monitor.Exit(NetCdfLock);
+                throw;
+            }
             return new Connection(this);
         }
 
@@ -112,9 +127,9 @@ namespace ObraZo.Functions
                 string isVirtual;
                 if (variable.Attributes.TryGetValue("isVirtual", out isVirtual) && isVirtual == "true")
                 {
-                    var length = netCdfFile.GetVariables().SelectMany(netCdfFile.GetDimensions)
-                                           .First(d => netCdfFile.GetDimensionName(d) == ncName);
-                    var count = netCdfFile.GetDimensionLength(length);
+                    var dimension = netCdfFile.GetVariables().SelectMany(netCdfFile.GetDimensions)
+                                              .First(d => netCdfFile.GetDimensionName(d) == ncName);
+                    var count = netCdfFile.GetDimensionLength(dimension);
                     return new MultiDimensionalArray<double>(Enumerable.Range(0, count).Select(i => (double)i), new[] { count });
                 }
 
@@ -147,6 +162,7 @@ namespace ObraZo.Functions
                     store.netCdfFile.Close();
                     store.netCdfFile = null;
                     store = null;
+                    Monitor.Exit(NetCdfLock);
                 }
             }
         }
