@@ -1,8 +1,7 @@
 /*
  * xbeach.c - a plain stand-in for the XBeach engine. It is NOT the XBeach engine: it computes only
- * the plain state described in section 8 of the engine notes (the bed as read, the water level
- * from the tide, a runup gauge from tide and waves), with no hydrodynamics, groundwater or
- * morphology.
+ * a plain state from its input (the bed as read, the water level from the tide, a runup gauge
+ * from tide and waves), with no hydrodynamics, groundwater or morphology.
  *
  * It exports the seven entry points that XBeachApi (010 src/Api/XBeachApi.cs) calls, reads
  * params.txt and the files it names from the current directory, writes xboutput.nc (netCDF classic

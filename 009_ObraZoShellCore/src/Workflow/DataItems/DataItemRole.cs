@@ -1,9 +1,10 @@
 namespace ObraZo.Shell.Core.Workflow.DataItems
 {
+    [System.Flags]
     public enum DataItemRole
     {
-        None,
-        Input,
-        Output
+        None = 0,
+        Input = 1,
+        Output = 2
     }
 }
