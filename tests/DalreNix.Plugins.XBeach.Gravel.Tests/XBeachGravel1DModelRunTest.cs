@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using DalreNix.Plugins.XBeach.Common;
+using DalreNix.Plugins.XBeach.Common.IO.Export;
 using DalreNix.Plugins.XBeach.Common.IO.Import;
 using DalreNix.Plugins.XBeach.Common.Models;
 using DalreNix.Plugins.XBeach.Common.Tests;
@@ -91,6 +92,28 @@ namespace DalreNix.Plugins.XBeach.Gravel.Tests
             Assert.Equal(new[] { -30.0, -20.0, -10.0, 0.0 }, model.Bathymetry.XCoordinates);
             Assert.Equal(new[] { -3.0, -2.0, -1.0, 0.0 }, model.Bathymetry.ZCoordinates);
             Assert.Throws<InvalidOperationException>(() => importer.ImportItem(directory.File("text.nc", "not netCDF"), model));
+        }
+
+        [Fact]
+        public void TheOutputExportersWriteTheValuesAtATimeAPositionAndTheRunup()
+        {
+            var model = NewModel();
+            model.Name = "Dune";
+            model.ExplicitWorkingDirectory = Directory.CreateDirectory(Path.Combine(directory.Path, "run")).FullName;
+            new XBeach1DModelBaseOutputImporter().ImportItem(XBeachOutputFile.Write(directory.Path), model);
+            var crossShore = Path.Combine(directory.Path, "crossshore.csv");
+            var timeSeries = Path.Combine(directory.Path, "timeseries.csv");
+            var runup = Path.Combine(directory.Path, "runup.csv");
+
+            Assert.True(new CrossShoreOutputExporter { OutputTime = 15 }.Export(model, crossShore));
+            Assert.True(new TimeSeriesExporter { CrossShorePosition = -10 }.Export(model, timeSeries));
+            Assert.True(new RunupOutputExporter().Export(model, runup));
+            Assert.False(new CrossShoreOutputExporter { OutputTime = 400 }.Export(model, crossShore));
+
+            Assert.Contains("Time = 15 seconds", File.ReadAllLines(crossShore));
+            Assert.Contains("-10;-1;1.6;1.6;1.5;1.7;0.1;", File.ReadAllLines(crossShore));
+            Assert.Contains(File.ReadAllLines(timeSeries), l => l.StartsWith("20;-1.1;1.7;"));
+            Assert.Contains("10;-3;2.4;0.9;", File.ReadAllLines(runup));
         }
 
         [Fact]
