@@ -139,11 +139,13 @@ namespace DalreNix.Plugins.XBeach.Common.Gui
                              };
             }
 
+#if WPF_RIBBON
         public override IRibbonCommandHandler RibbonCommandHandler
         {
             // Each access returns a new handler instance.
             get { return new RibbonCommandHandler(); }
         }
+#endif
 
         /// <summary>
         /// When a cross-shore or time-series view of a model opens, it is paired with an open view

@@ -1,9 +1,6 @@
 using System.Linq;
 using System.Windows.Forms;
 using ObraZo.Units;
-using DalreNix.Plugins.XBeach.Components.Forcing;
-using DalreNix.Plugins.XBeach.Properties;
-using FormattingFunctions;
 
 namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 {

@@ -1,11 +1,12 @@
+using System;
+using System.Windows.Forms;
+
 namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 {
-	using System;
 	using System.Collections.Generic;
 	using System.ComponentModel;
 	using System.Drawing;
 	using System.Linq;
-	using System.Windows.Forms;
 	using ObraZo.Controls;
 	using ObraZo.Controls.Swf.Charting;
 	using ObraZo.Controls.Swf.Charting.Series;
@@ -16,7 +17,6 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 	using ObraZo.Utils.Data;
 	using DalreNix.Plugins.XBeach.Common.Models;
 	using DalreNix.Plugins.XBeach.Common.Models.WaveInput;
-	using DalreNix.Plugins.XBeach.Common.Models.WaveInput.UdpWaveInput;
 	using Properties;
 
 	public partial class WavesInputView : UserControl, ICompositeView

@@ -1,8 +1,9 @@
 using System.Drawing;
-using Properties = DalreNix.Plugins.XBeach.Common.Gui.Properties.Resources;
 
 namespace DalreNix.Plugins.XBeach.Common.Gui.NodePresenters
 {
+    using Properties = DalreNix.Plugins.XBeach.Common.Gui.Properties.Resources;
+
     /// <summary>
     /// Shared labels and icons so every presenter for the same kind of item looks alike in the
     /// tree.

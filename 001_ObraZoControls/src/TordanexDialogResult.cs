@@ -1,0 +1,9 @@
+namespace ObraZo.Controls
+{
+    public enum TordanexDialogResult
+    {
+        None,
+        OK,
+        Cancel
+    }
+}

@@ -1,0 +1,11 @@
+namespace ObraZo.Controls.Swf.Charting
+{
+    /// <summary>
+    /// The vertical axis a series is drawn against.
+    /// </summary>
+    public enum VerticalAxis
+    {
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for FileDialogExtenders (not served by any package registry): the dialog kinds and view
+// modes that the code names.
+namespace Win32Types
+{
+    public enum FileDialogType
+    {
+        OpenFileDlg,
+        Filesave
+    }
+
+    public enum FolderViewMode
+    {
+        Default,
+        Details
+    }
+}
