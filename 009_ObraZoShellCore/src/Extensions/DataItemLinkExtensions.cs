@@ -14,6 +14,32 @@ namespace ObraZo.Shell.Core.Extensions
         /// </summary>
         public static void RelinkInternalDataItemLinks(this IItemContainer target, IItemContainer source)
         {
+            var copies = GetCopies(target, source);
+            foreach (var pair in copies.Where(p => p.Key.LinkedTo != null && copies.ContainsKey(p.Key.LinkedTo)))
+            {
+                pair.Value.LinkTo(copies[pair.Key.LinkedTo]);
+            }
+        }
+
+        /// <summary>
+        /// After target was copied from source: the data items of target that stand where linked
+        /// data items of source stand are linked to the same sources, where those sources lie
+        /// outside source (the copy uses the same outside data as the original).
+        /// </summary>
+        public static void RelinkExternalDataItemLinks(this IItemContainer target, IItemContainer source)
+        {
+            var copies = GetCopies(target, source);
+            foreach (var pair in copies.Where(p => p.Key.LinkedTo != null && !copies.ContainsKey(p.Key.LinkedTo)))
+            {
+                pair.Value.LinkTo(pair.Key.LinkedTo);
+            }
+        }
+
+        /// <summary>
+        /// The data items of source, each with the data item of target at the same place.
+        /// </summary>
+        private static Dictionary<IDataItem, IDataItem> GetCopies(IItemContainer target, IItemContainer source)
+        {
             var sourceItems = source.GetAllItemsRecursive().OfType<IDataItem>().ToList();
             var targetItems = target.GetAllItemsRecursive().OfType<IDataItem>().ToList();
             var copies = new Dictionary<IDataItem, IDataItem>();
@@ -21,10 +47,7 @@ namespace ObraZo.Shell.Core.Extensions
             {
                 copies[sourceItems[i]] = targetItems[i];
             }
-            foreach (var pair in copies.Where(p => p.Key.LinkedTo != null && copies.ContainsKey(p.Key.LinkedTo)))
-            {
-                pair.Value.LinkTo(copies[pair.Key.LinkedTo]);
-            }
+            return copies;
         }
     }
 }

@@ -11,5 +11,10 @@ namespace ObraZo.Shell.Core.Workflow
         TimeSpan TimeStep { get; set; }
 
         DateTime CurrentTime { get; set; }
+
+        /// <summary>
+        /// Whether the run saves its state (restart files) along the way.
+        /// </summary>
+        bool WriteRestart { get; set; }
     }
 }

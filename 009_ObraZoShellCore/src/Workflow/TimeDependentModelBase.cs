@@ -14,5 +14,7 @@ namespace ObraZo.Shell.Core.Workflow
         public virtual TimeSpan TimeStep { get; set; }
 
         public virtual DateTime CurrentTime { get; set; }
+
+        public virtual bool WriteRestart { get; set; }
     }
 }

@@ -12,6 +12,8 @@ namespace ObraZo.Shell.Core.Workflow.DataItems
     /// <summary>
     /// Presents the values of a list of data items as an evented list.
     /// </summary>
+    // Not an entity: its events are its own, so the build does not weave its setters.
+    [PropertyChanged.DoNotNotify]
     public class DataItemsEventedListAdapter<T> : IEventedList<T>, IDataItemsEventedListAdapter
         where T : class
     {

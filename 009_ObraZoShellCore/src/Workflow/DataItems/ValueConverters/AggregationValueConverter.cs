@@ -2,7 +2,6 @@ using ObraZo.Shell.Core.Properties;
 using ObraZo.Utils.Aop;
 using ObraZo.Utils.Collections;
 using ObraZo.Utils.Data;
-using PostSharp.Extensibility;
 
 namespace ObraZo.Shell.Core.Workflow.DataItems.ValueConverters
 {

@@ -4,7 +4,6 @@ using System.Reflection;
 using ObraZo.Utils.Aop;
 using ObraZo.Utils.Collections;
 using ObraZo.Utils.Data;
-using PostSharp.Extensibility;
 
 namespace ObraZo.Shell.Core.Workflow.DataItems.ValueConverters
 {
