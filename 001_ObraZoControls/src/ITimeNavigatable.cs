@@ -6,14 +6,12 @@ namespace ObraZo.Controls
 {
     public enum TimeSelectionMode
     {
-        One,
-        Range
+        One
     }
 
     public enum SnappingMode
     {
-        None,
-        Nearest
+        None
     }
 
     /// <summary>

@@ -2,7 +2,6 @@ namespace ObraZo.Controls
 {
     public enum TordanexDialogResult
     {
-        None,
         OK,
         Cancel
     }

@@ -34,8 +34,6 @@ namespace ObraZo.Controls
     public enum DragOperations
     {
         None,
-        Move,
-        Copy,
         Link
     }
 

@@ -6,7 +6,5 @@ namespace ObraZo.Utils
     public class TextDocument : INameable
     {
         public string Name { get; set; }
-
-        public string Content { get; set; }
     }
 }

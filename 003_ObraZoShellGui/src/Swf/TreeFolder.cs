@@ -6,7 +6,6 @@ namespace ObraZo.Shell.Gui.Swf
 {
     public enum FolderImageType
     {
-        None,
         Input,
         Output
     }

@@ -2,8 +2,6 @@ namespace ObraZo.Functions.Generic
 {
     public enum ExtrapolationType
     {
-        None,
-        Constant,
-        Linear
+        Constant
     }
 }

@@ -2,7 +2,6 @@ namespace ObraZo.Functions.Generic
 {
     public enum InterpolationType
     {
-        None,
         Constant,
         Linear
     }

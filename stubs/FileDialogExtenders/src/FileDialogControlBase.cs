@@ -46,8 +46,7 @@ namespace FileDialogExtenders
                 }
             }
 
-            FileDialog dialog = FileDlgType == FileDialogType.Filesave ? (FileDialog)new SaveFileDialog() : new OpenFileDialog();
-            using (dialog)
+            using (var dialog = new SaveFileDialog())
             {
                 dialog.Filter = FileDlgFilter;
                 dialog.CheckFileExists = FileDlgCheckFileExists;

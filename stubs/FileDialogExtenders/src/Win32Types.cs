@@ -4,13 +4,11 @@ namespace Win32Types
 {
     public enum FileDialogType
     {
-        OpenFileDlg,
         Filesave
     }
 
     public enum FolderViewMode
     {
-        Default,
-        Details
+        Default
     }
 }
