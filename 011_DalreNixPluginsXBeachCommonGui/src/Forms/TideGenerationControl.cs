@@ -36,6 +36,8 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
             AddInput(inputs, "High water at [s]", highWater);
             AddInput(inputs, "Duration [s]", duration);
             AddInput(inputs, "Time step [s]", step);
+            inputs.RowStyles.Add(new RowStyle(SizeType.Percent, 100));
+            inputs.RowCount++;
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 32, FlowDirection = FlowDirection.RightToLeft };
             buttons.Controls.Add(cancelButton);
             buttons.Controls.Add(generateButton);
@@ -90,8 +92,10 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 
         private void AddInput(TableLayoutPanel panel, string caption, NumericUpDown input)
         {
-            panel.Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left });
-            panel.Controls.Add(input);
+            panel.Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left }, 0, panel.RowCount);
+            panel.Controls.Add(input, 1, panel.RowCount);
+            panel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+            panel.RowCount++;
             input.ValueChanged += UpdatePreview;
         }
 
