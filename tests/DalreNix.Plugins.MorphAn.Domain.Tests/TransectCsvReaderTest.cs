@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DalreNix.Plugins.MorphAn.Domain.Readers;
@@ -32,6 +33,17 @@ namespace DalreNix.Plugins.MorphAn.Domain.Tests
             Assert.Empty(warnings);
             Assert.Equal(new[] { -50.0, 0.0, 20.0 }, transect.XCoordinates);
             Assert.Equal(new[] { -3.0, 1.5, 4.0 }, transect.ZCoordinates);
+
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(new[] { -3.0, 1.5, 4.0 }, Read("-50;-3\n0;1.5\n20;4\n", warnings).ZCoordinates);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

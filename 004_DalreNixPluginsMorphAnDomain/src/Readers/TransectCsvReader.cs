@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DalreNix.Plugins.MorphAn.Domain.Properties;
@@ -50,10 +51,10 @@ namespace DalreNix.Plugins.MorphAn.Domain.Readers
                     // Empty fields are dropped, so "1;;2" reads as x = 1, z = 2.
                     var splittedLine  = (from l in line.Split(';') select l.Trim()).Where(v => v.Length > 0).ToArray();
                     
-                    // Parsing uses the current culture, so a decimal point may not be understood
+                    // Parsing uses the invariant culture, so a decimal point is understood
                     // on every machine.
-                    if (splittedLine.Length < 2 || !double.TryParse(splittedLine[0], out crossShoreCoordinate) ||
-                        !double.TryParse(splittedLine[1], out depthCoordinate))
+                    if (splittedLine.Length < 2 || !double.TryParse(splittedLine[0], NumberStyles.Float, CultureInfo.InvariantCulture, out crossShoreCoordinate) ||
+                        !double.TryParse(splittedLine[1], NumberStyles.Float, CultureInfo.InvariantCulture, out depthCoordinate))
                     {
                         // IndexOf finds the first matching trimmed line, so repeated identical
                         // lines all report the line number of the first one.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using log4net;
@@ -38,9 +39,9 @@ namespace DalreNix.Plugins.XBeach.Gravel.IO.Import
                     var lineItems = line.Split(';').Select(l => l.Trim()).Where(v => v.Length > 0).ToArray();
                     double time, waterLevel;
 
-                    // double.TryParse uses the current culture here, so the decimal separator it
-                    // accepts depends on the machine settings.
-                    if (lineItems.Length < 2 || !double.TryParse(lineItems[0],out time) || !double.TryParse(lineItems[1],out waterLevel))
+                    // double.TryParse uses the invariant culture here, so a decimal point is
+                    // understood on every machine.
+                    if (lineItems.Length < 2 || !double.TryParse(lineItems[0], NumberStyles.Float, CultureInfo.InvariantCulture, out time) || !double.TryParse(lineItems[1], NumberStyles.Float, CultureInfo.InvariantCulture, out waterLevel))
                     {
                         // IndexOf finds the first equal line, so for repeated identical lines the
                         // reported line number is that of the first one.

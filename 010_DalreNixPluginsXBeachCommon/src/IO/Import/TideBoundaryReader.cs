@@ -1,6 +1,7 @@
 using ObraZo.Utils;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using log4net;
@@ -39,11 +40,11 @@ namespace DalreNix.Plugins.XBeach.Common.IO.Import
                         .Select(l => l.Trim())
                         .Where(v => v.Length > 0).ToArray();
 
-                    // Parsing uses the current culture, so the decimal separator follows the
-                    // machine settings.
+                    // Parsing uses the invariant culture, so a decimal point is understood on
+                    // every machine.
                     if (args.Length < 2 ||
-                        !double.TryParse(args[0], out time) ||
-                        !double.TryParse(args[1], out tidalLevel))
+                        !double.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out time) ||
+                        !double.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out tidalLevel))
                     {
                         Log.WarnFormat(Resources.TideBoundaryReader_Read_Line_0_Could_not_read_coordinates_from_this_line_1_Format_was_not_recognized_Please_enter_valid_numbers_seperated_by_a_semi_colon,
                             lines.IndexOf(line) + 1, line);
