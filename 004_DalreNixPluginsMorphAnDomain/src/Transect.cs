@@ -76,7 +76,7 @@ namespace DalreNix.Plugins.MorphAn.Domain
             TransectLocation = transect.TransectLocation;
             // The coordinates are copied into new arrays, not shared, so editing the clone's
             // heights leaves the source alone. TransectLocation is shared by reference.
-            SetCrossShoreCoordinates(transect.XCoordinates, transect.ZCoordinates);
+            SetCrossShoreCoordinates(transect.XCoordinates, transect.ZCoordinates, false);
             // Type is virtual; in a subclass with a fixed Type this assignment has no effect.
             Type = transect.Type;
             Time = transect.Time;
