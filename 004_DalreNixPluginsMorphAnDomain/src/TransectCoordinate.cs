@@ -65,8 +65,8 @@ namespace DalreNix.Plugins.MorphAn.Domain
         /// <returns>Hash code for this instance.</returns>
         public override int GetHashCode()
         {
-            // Unlike Equals, the hash also mixes in Id, using multiply-by-397 and XOR steps.
-            return (X.GetHashCode() * 397 ^ Z.GetHashCode()) * 397 ^ Id.GetHashCode();
+            // Like Equals, the hash uses X and Z only, using multiply-by-397 and XOR steps.
+            return X.GetHashCode() * 397 ^ Z.GetHashCode();
         }
 
         /// <summary>
