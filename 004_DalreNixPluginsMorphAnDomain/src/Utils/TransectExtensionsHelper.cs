@@ -32,16 +32,26 @@ namespace DalreNix.Plugins.MorphAn.Domain.Utils
             // overlaps in x.
             if (xHg[0] < xHf[0] || (xHg[0] == xHf[0] && xHg[1] < xHf[1]))
             {
-                while (xHg[gCount] < xHf[0])
+                while (gCount < xHg.Length && xHg[gCount] < xHf[0])
                 {
                     gCount++;
+                }
+
+                if (gCount == xHg.Length)
+                {
+                    return result;
                 }
             }
             else
             {
-                while (xHf[fCount] < xHg[0])
+                while (fCount < xHf.Length && xHf[fCount] < xHg[0])
                 {
                     fCount++;
+                }
+
+                if (fCount == xHf.Length)
+                {
+                    return result;
                 }
             }
 
