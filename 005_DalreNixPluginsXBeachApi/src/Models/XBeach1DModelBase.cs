@@ -73,6 +73,8 @@ namespace DalreNix.Plugins.XBeach.Api.Models
             // Watching for changes of ExplicitWorkingDirectory keeps the result file store in step
             // with the directory.
             PropertyChanged += OnModelPropertyChanged;
+
+            SuspendClearOutputOnInputChange = false;
         }
 
         public abstract IEnumerable<string> DefaultGlobalOutputParameters { get; }
@@ -275,6 +277,9 @@ namespace DalreNix.Plugins.XBeach.Api.Models
                 // Output is written after every step, including when results are read from file.
                 XBeach.WriteOutput();
 
+                // increment time
+                CurrentTime = StartTime.Add(XBeach.CurrentTime - new DateTime(1970, 1, 1));
+
                 if (!ReadResultsFromFile)
                 {
                     // Output is taken on the first step that reaches or passes the scheduled time,
@@ -293,8 +298,6 @@ namespace DalreNix.Plugins.XBeach.Api.Models
                     }
                 }
 
-                // increment time
-                CurrentTime = StartTime.Add(XBeach.CurrentTime - new DateTime(1970, 1, 1));
                 ProcessLogging();
 
             }
@@ -323,8 +326,8 @@ namespace DalreNix.Plugins.XBeach.Api.Models
                 return;
             }
             
-            // The engine is only finalized and disposed after a run has finished or failed; in
-            // other states it is dropped without Dispose.
+            // The engine is only finalized after a run has finished; it is disposed in every
+            // state.
             if (Status == ActivityStatus.Executed || Status == ActivityStatus.Failed)
             {
                 try
@@ -342,6 +345,10 @@ namespace DalreNix.Plugins.XBeach.Api.Models
                     ProcessMessages("XBError.txt");
                     throw;
                 }
+            }
+            else
+            {
+                XBeach.Dispose();
             }
 
             // This removal runs whatever the status, so the remote instance is always released.
@@ -447,9 +454,9 @@ namespace DalreNix.Plugins.XBeach.Api.Models
             {
                 XBeach.WriteOutput();
             }
-            // Only the global list is checked, so an engine step that overshoots a grid time gives
-            // no global output at that step, even though the time condition in OnExecute was met.
-            if (globalOutputTimes.Contains(CurrentTime))
+            // Global output is stored once a grid time has been reached, so an engine step that
+            // overshoots a grid time still gives global output at that step.
+            if (globalOutputTimes.Any(t => t <= CurrentTime))
             {
                 foreach (var coverage in GlobalOutputVariables)
                 {
