@@ -70,7 +70,7 @@ namespace DalreNix.Plugins.XBeach.Api.Models
             foreach (var function in variablesList)
             {
                 function.Clear();
-                if (xValues.Any())
+                if (xValues.Any() && function.Arguments.Count > 2)
                 {
                     // Argument 0 is time, 1 is the single y value and 2 the x grid, matching the
                     // order AddOutputVariable builds them in.
@@ -430,7 +430,7 @@ namespace DalreNix.Plugins.XBeach.Api.Models
                 writer.WriteLine("% Runup gauges %");
                 writer.WriteLine(" ");
                 writer.WriteLine("nrugauge  = 1");
-                writer.WriteLine("{0} 0", model.Bathymetry.XMinimal);
+                writer.WriteLine("{0} 0", model.Bathymetry.XMinimal.ToString(CultureInfo.InvariantCulture));
                 writer.WriteLine(" ");
             }
         }
