@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 namespace DalreNix.Plugins.XBeach.Common.Tests
 {
@@ -45,11 +46,13 @@ data:
     zs_var = 0.1, 0.1, 0.1, 0.1 ;
 }";
 
-        public static string Write(string directory)
+        /// <param name="pointOutput">False leaves the point variables out, as a run without output
+        /// points and runup gauges does.</param>
+        public static string Write(string directory, bool pointOutput = true)
         {
             var cdlPath = Path.Combine(directory, "xboutput.cdl");
             var ncPath = Path.Combine(directory, "xboutput.nc");
-            File.WriteAllText(cdlPath, Cdl);
+            File.WriteAllLines(cdlPath, Cdl.Split('\n').Where(l => pointOutput || !l.TrimStart().StartsWith("point") && !l.TrimStart().StartsWith("double point")));
             using (var ncgen = Process.Start(new ProcessStartInfo("ncgen", string.Format("-o \"{0}\" \"{1}\"", ncPath, cdlPath)) { UseShellExecute = false }))
             {
                 ncgen.WaitForExit();

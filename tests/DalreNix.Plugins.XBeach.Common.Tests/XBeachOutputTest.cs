@@ -34,6 +34,11 @@ namespace DalreNix.Plugins.XBeach.Common.Tests
             Assert.Equal(new[] { Start, Start.AddSeconds(10), Start.AddSeconds(20) }, zb.Arguments[0].GetValues<DateTime>());
             Assert.Equal(new[] { -30.0, -20.0, -10.0, 0.0 }, zb.Arguments[2].GetValues<double>());
             Assert.Equal("m", zb.Components[0].Unit.Symbol);
+
+            model.XBeachOutputNetCdfStore = new XBeachNetCdfOutputFunctionStore(XBeachOutputFile.Write(directory.Path, false));
+            Assert.Equal(new[] { "zb", "zs" }, model.GlobalOutputVariables.Select(f => f.Name).OrderBy(n => n));
+            Assert.Single(model.MeanOutputVariables);
+            Assert.Null(model.RunupGauge);
         }
 
         [Fact]

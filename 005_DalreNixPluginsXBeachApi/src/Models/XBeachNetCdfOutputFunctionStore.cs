@@ -64,8 +64,12 @@ namespace DalreNix.Plugins.XBeach.Api.Models
             functions.AddRange(ConstructMeanOutputFunctions(variableInfoDic));
             functions.AddRange(ConstructGlobalOutputFunctions(variableInfoDic));
 
-            // Both "pointtypes" and "point_xz" must exist in the file, otherwise the dictionary
-            // lookup throws KeyNotFoundException.
+            // Point functions are only built when both "pointtypes" and "point_xz" exist in the file.
+            if (!variableInfoDic.ContainsKey("pointtypes") || !variableInfoDic.ContainsKey("point_xz"))
+            {
+                return functions;
+            }
+
             var typesFunction = ConstructFunction("pointtypes", variableInfoDic["pointtypes"], false, false);
             functions.Add(typesFunction);
 

@@ -75,8 +75,7 @@ namespace DalreNix.Plugins.XBeach.Common.Models
 
         protected override IEnumerable<IFunction> ConstructFunctions(IEnumerable<NetCdfVariableInfo> variableInfos)
         {
-            // ToDictionary throws on a duplicate variable name, and the indexers below throw when
-            // "pointtypes" or "point_xz" is absent.
+            // ToDictionary throws on a duplicate variable name.
             var allVariableNames = variableInfos.ToArray().ToDictionary(v => netCdfFile.GetVariableName(v.NetCdfDataVariable), v => v);
 
             var functionList = new List<IFunction>();
@@ -84,6 +83,12 @@ namespace DalreNix.Plugins.XBeach.Common.Models
             // suffix, so no variable is turned into two functions.
             functionList.AddRange(ConstructMeanOutputFunctions(allVariableNames));
             functionList.AddRange(ConstructGlobalOutputFunctions(allVariableNames));
+
+            // Point functions are only built when both "pointtypes" and "point_xz" exist in the file.
+            if (!allVariableNames.ContainsKey("pointtypes") || !allVariableNames.ContainsKey("point_xz"))
+            {
+                return functionList;
+            }
 
             var pointTypes = ConstructFunction("pointtypes", allVariableNames["pointtypes"], false, false);
             functionList.Add(pointTypes);
