@@ -122,12 +122,12 @@ namespace DalreNix.Plugins.XBeach.Api
             }
             set
             {
-                // The setter compares against the cached grid, so the getter must have run first.
-                if (grid.SizeM != value.SizeM)
+                // The setter compares against the current grid, reading it from the engine if it is not cached yet.
+                if (Grid.SizeM != value.SizeM)
                 {
                     throw new ConstraintException("Grid m size doesn't match.");
                 }
-                if (grid.SizeN != value.SizeN)
+                if (Grid.SizeN != value.SizeN)
                 {
                     throw new ConstraintException("Grid n size doesn't match.");
                 }
@@ -188,6 +188,7 @@ namespace DalreNix.Plugins.XBeach.Api
             var valuesPtr = Marshal.AllocHGlobal(size);
             Marshal.Copy(array, 0, valuesPtr, array.Length);
             XBeachDll.set2ddoublearray(name, ref valuesPtr);
+            Marshal.FreeHGlobal(valuesPtr);
         }
 
         public double[] Bathymetry
@@ -213,6 +214,7 @@ namespace DalreNix.Plugins.XBeach.Api
                     XBeachDll.set2ddoublearray("zb0", ref valuesPtr);
                     XBeachDll.set2ddoublearray("z0bed", ref valuesPtr);
                 }
+                Marshal.FreeHGlobal(valuesPtr);
             }
         }
         
