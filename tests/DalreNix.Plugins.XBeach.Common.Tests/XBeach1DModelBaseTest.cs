@@ -67,12 +67,14 @@ namespace DalreNix.Plugins.XBeach.Common.Tests
             model.XBeachOutputNetCdfStore = new XBeachNetCdfOutputFunctionStore(path);
 
             var clone = (XBeachGravel1DModel)model.DeepClone();
+            Assert.Equal(path, clone.XBeachOutputNetCdfStore.Path);
+            Assert.NotSame(model.XBeachOutputNetCdfStore, clone.XBeachOutputNetCdfStore);
             clone.Tide[0.0] = 3.0;
             clone.GetParameter<double>("D50").Value = 0.02;
 
+            Assert.Null(clone.XBeachOutputNetCdfStore);
+            Assert.NotNull(model.XBeachOutputNetCdfStore);
             Assert.Equal("Gravel", clone.Name);
-            Assert.Equal(path, clone.XBeachOutputNetCdfStore.Path);
-            Assert.NotSame(model.XBeachOutputNetCdfStore, clone.XBeachOutputNetCdfStore);
             Assert.Equal(1.5, model.Tide.Components[0].GetValues<double>().First());
             Assert.Equal(0.01, model.GetParameter<double>("D50").Value);
             Assert.Equal(model.Tide.Arguments[0].GetValues<double>(), clone.Tide.Arguments[0].GetValues<double>());

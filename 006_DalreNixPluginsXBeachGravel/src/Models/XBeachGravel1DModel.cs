@@ -193,14 +193,15 @@ namespace DalreNix.Plugins.XBeach.Gravel.Models
         {
             var clone = (XBeachGravel1DModel)base.DeepClone();
 
+            // Setting the copied profile and grid settings on the clone would otherwise count as
+            // input changes and clear its output, so clearing is suspended on the clone while they are set.
+            clone.SuspendClearOutputOnInputChange = true;
             // The profile is replaced with a separate copy, and its owner becomes the clone
             // through the setter, so edits to one model's profile do not reach the other.
             clone.ProfileDefinition = ProfileDefinition.DeepClone() as ProfileDefinition;
             clone.GridOptimizationSettings = GridOptimizationSettings.DeepClone() as GridOptimizationSettings;
             clone.RunupOutput = RunupOutput == null ? null : RunupOutput.DeepClone() as RunupOutput;
-            // Setting the copied profile and grid settings on the clone would otherwise count as
-            // input changes and clear its output, so clearing is suspended on the clone.
-            clone.SuspendClearOutputOnInputChange = true;
+            clone.SuspendClearOutputOnInputChange = false;
             
             return clone;
         }
