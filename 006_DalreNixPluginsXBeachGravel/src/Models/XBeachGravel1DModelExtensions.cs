@@ -222,6 +222,10 @@ namespace DalreNix.Plugins.XBeach.Gravel.Models
             var defaultPeriod = 150 * meanPeriod;
             var minPeriodLength = 75 * meanPeriod;
 
+            if (times.Count == 0)
+            {
+                return;
+            }
             var timeLength = times.Max() - times.Min();
             if (timeLength < minPeriodLength)
             {
@@ -295,6 +299,10 @@ namespace DalreNix.Plugins.XBeach.Gravel.Models
         {
             // Rounds the block count up, so blocks are never longer than defaultPeriod. For
             // example, 3200 s with 1500 s blocks gives 3 blocks of about 1067 s.
+            if (!(defaultPeriod > 0))
+            {
+                return;
+            }
             var rawPeriodCount = timeLength/defaultPeriod;
             var periodCount = Math.Floor(rawPeriodCount);
             if (rawPeriodCount - periodCount > 0)
@@ -302,13 +310,13 @@ namespace DalreNix.Plugins.XBeach.Gravel.Models
                 periodCount = periodCount + 1;
             }
             var periodLength = timeLength / periodCount;
+            var startTime = times.Min();
 
             for (int periodIndex = 0; periodIndex < periodCount; periodIndex++)
             {
-                // Block bounds are seconds from the model start, but times may not start at 0, so
-                // the last block can miss the end of the series.
-                var t0 = periodIndex*periodLength;
-                var t1 = periodIndex*periodLength + periodLength;
+                // Block bounds are seconds from the model start, offset to the first sample time.
+                var t0 = startTime + periodIndex*periodLength;
+                var t1 = startTime + periodIndex*periodLength + periodLength;
 
                 // Each block is stamped with its midpoint time.
                 tR2.Add(model.Seconds2DateTime((t0 + t1) / 2));
