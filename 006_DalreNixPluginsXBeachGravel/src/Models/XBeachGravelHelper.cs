@@ -21,8 +21,8 @@ namespace DalreNix.Plugins.XBeach.Gravel.Models
         {
             // Throws when no local maximum is found, because element 0 is read below.
             var localMaximums = Extrema(zValues).OrderBy(p => p.Index).ToArray();
-            // The mean ignores NaN, but the filtered array is also indexed with positions taken
-            // from the unfiltered values, so they only match when there are no NaNs.
+            // The mean ignores NaN; the dip check below uses the unfiltered values, where a NaN
+            // never counts as below the mean.
             var zValuesFiltered = zValues.Where(v => !(double.IsNaN(v))).ToArray();
             var zValueAverage = zValuesFiltered.Average();
             var criticalTimeSpan = tRepresentative/2;
@@ -42,7 +42,7 @@ namespace DalreNix.Plugins.XBeach.Gravel.Models
                     // Maxima within half a representative period of the current one, with no dip
                     // below the mean in between, belong to the same wave; only the highest is
                     // kept.
-                    if (timeAtM < currentAverageCrossingTime + criticalTimeSpan && !zValuesFiltered.Skip(indexOfLastAverageCrossing).Take(indexAtM - indexOfLastAverageCrossing).Any(v => v < zValueAverage))
+                    if (timeAtM < currentAverageCrossingTime + criticalTimeSpan && !zValues.Skip(indexOfLastAverageCrossing).Take(indexAtM - indexOfLastAverageCrossing).Any(v => v < zValueAverage))
                     { 
                         if(maximumAtM > currentAverageCrossingMaximum)
                         {
