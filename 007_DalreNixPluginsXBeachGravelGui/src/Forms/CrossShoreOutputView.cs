@@ -101,6 +101,7 @@ namespace DalreNix.Plugins.XBeach.Gravel.Gui.Forms
                     TimeSelectionStart = Times.First();
                 }
 
+                plottedTime = DateTime.MaxValue;
                 RefreshView();
                 EnableCrossShoreTool();
                 if (data != null)
