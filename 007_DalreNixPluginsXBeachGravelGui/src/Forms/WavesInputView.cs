@@ -173,7 +173,7 @@ namespace DalreNix.Plugins.XBeach.Gravel.Gui.Forms
             }
 
             XBeachWaveInputSpectral row = waveInputBindingList[dataSourceIndex];
-            if (row == null || row.Mode == XBeachSpectrumMode.SinglePeak)
+            if (row == null || row.Mode != XBeachSpectrumMode.SinglePeak)
             {
                 return false;
             }
@@ -229,7 +229,7 @@ namespace DalreNix.Plugins.XBeach.Gravel.Gui.Forms
                 {
                     // check if data type is not supported
                     return
-                        new ObraZo.Utils.Tuple<string, bool>(string.Format("Unsupported data type ({0})", value.GetType()), false);
+                        new ObraZo.Utils.Tuple<string, bool>(string.Format("Unsupported data type ({0})", value == null ? null : value.GetType()), false);
                 }
 
                 // Text such as the culture's NaN symbol parses successfully, so NaN has to be
@@ -462,6 +462,10 @@ namespace DalreNix.Plugins.XBeach.Gravel.Gui.Forms
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                UnRegisterEvents();
+            }
             if (disposing && components != null)
             {
                 components.Dispose();

@@ -13,6 +13,10 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 		/// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				UnRegisterEvents();
+			}
 			if (disposing && (components != null))
 				components.Dispose();
 			base.Dispose(disposing);
