@@ -170,15 +170,15 @@ namespace ObraZo.Shell.Core
                 case NotifyCollectionChangeAction.Remove:
                     if (e.Item is Folder)
                     {
-                        (e.Item as Folder).Parent = this;
+                        (e.Item as Folder).Parent = null;
                     }
                     else if (e.Item is IModel)
                     {
-                        (e.Item as IModel).Owner = this;
+                        (e.Item as IModel).Owner = null;
                     }
                     else if (e.Item is IDataItem)
                     {
-                        (e.Item as IDataItem).Owner = this;
+                        (e.Item as IDataItem).Owner = null;
                     }
                     break;
             }
