@@ -126,6 +126,11 @@ namespace ObraZo.Shell.Core.Workflow.DataItems.ValueConverters
                 return;
             }
 
+            if (featureCoverage.IsTimeDependent && featureCoverage.Time.Values.Count == 0)
+            {
+                return;
+            }
+
             settingValue = true;
 
             // SetValues takes an array; one value fills the single cell picked out by the filters.
