@@ -100,9 +100,9 @@ namespace ObraZo.Shell.Core.Workflow
                 return;
             }
 
-            // Looks at the last 36 characters of the whole path, extension included; if they are
+            // Looks at the last 36 characters of the target's stem; if they are
             // not a GUID the new stem ends in a bare "-".
-            var guid = GetGuidFromFileName(path);
+            var guid = GetGuidFromFileName(System.IO.Path.GetFileNameWithoutExtension(path));
             // Removing an earlier GUID keeps copies from stacking GUIDs: "state-<guid>.ext" yields
             // stem "state".
             var originalFileName = StripGuidIfPresent(System.IO.Path.GetFileNameWithoutExtension(SourcePath));
@@ -147,12 +147,12 @@ namespace ObraZo.Shell.Core.Workflow
 
         public void Delete()
         {
-            if (Path == null)
+            if (((IFileBased) this).Path == null)
             {
                 return;
             }
 
-            File.Delete(Path);
+            File.Delete(((IFileBased) this).Path);
             Path = null;
         }
 
