@@ -91,7 +91,7 @@ namespace ObraZo.Shell.Core.Workflow
 
             // A step shorter than one resolution unit truncates to 0 and is reported here. For
             // example, 500 ms at second resolution becomes 0.
-            if (CalculationTimeStepShouldBePositive && calculationTimeStepSeconds == 0)
+            if (CalculationTimeStepShouldBePositive && calculationTimeStepSeconds <= 0)
             {
                 yield return new ValidationIssue(Resources.ModelTimersValidator_ValidateModelTimers_Time_step, ValidationSeverity.Error,
                     Resources.ModelTimersValidator_ValidateModelTimers_The_calculation_time_step_must_be_positive_, viewData);
