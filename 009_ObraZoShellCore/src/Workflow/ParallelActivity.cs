@@ -12,10 +12,10 @@ namespace ObraZo.Shell.Core.Workflow
         {
             TimeSpan masterTimeStep = default(TimeSpan);
 
-            // SingleOrDefault throws if more than one child is a time-dependent model, and gives a
+            // FirstOrDefault takes the time step of the first time-dependent model, and gives a
             // zero TimeSpan if none is.
             masterTimeStep =
-                Activities.OfType<ITimeDependentModel>().Select(m => m.TimeStep).SingleOrDefault();
+                Activities.OfType<ITimeDependentModel>().Select(m => m.TimeStep).FirstOrDefault();
 
             //initialize other models
             foreach (var child in Activities)
