@@ -38,6 +38,13 @@ namespace DalreNix.Plugins.XBeach.Common.Api
                 throw new NotSupportedException(Resources.XBeachApi_Initialize_XBeach_is_already_initialized_use_remoting_if_you_need_to_use_multiple_instances);
             }
 
+            // FinalizeCalculation drops the log callback, so it is handed to the engine again.
+            if (logDelegate == null)
+            {
+                logDelegate = OnNewLogMessange;
+                XBeachDll.assignlogdelegate(logDelegate);
+            }
+
             // The engine is run with the working directory as the process current directory. The
             // previous one is restored in FinalizeCalculation.
             currentDirectory = Directory.GetCurrentDirectory();
@@ -80,11 +87,11 @@ namespace DalreNix.Plugins.XBeach.Common.Api
             }
             set
             {
-                if (grid.SizeM != value.SizeM)
+                if (Grid.SizeM != value.SizeM)
                 {
                     throw new ConstraintException(Resources.XBeachApi_Grid_Grid_m_size_doesn_t_match);
                 }
-                if (grid.SizeN != value.SizeN)
+                if (Grid.SizeN != value.SizeN)
                 {
                     throw new ConstraintException(Resources.XBeachApi_Grid_Grid_n_size_doesn_t_match);
                 }
@@ -123,6 +130,7 @@ namespace DalreNix.Plugins.XBeach.Common.Api
                     XBeachDll.set2ddoublearray("zb0", ref arr);
                     XBeachDll.set2ddoublearray("z0bed", ref arr);
                 }
+                Marshal.FreeHGlobal(arr);
             }
         }
 
@@ -263,6 +271,7 @@ namespace DalreNix.Plugins.XBeach.Common.Api
             var arrayPtr = Marshal.AllocHGlobal(array.Length*8);
             Marshal.Copy(array, 0, arrayPtr, array.Length);
             XBeachDll.set2ddoublearray(name, ref arrayPtr);
+            Marshal.FreeHGlobal(arrayPtr);
         }
 
         public int GetMessageCount()
