@@ -66,7 +66,7 @@ namespace DalreNix.Plugins.XBeach.Common.Api
         public static extern int get3ddoublearray(string name, ref double[,,] array, int len);
 
         [DllImport(@".\XBeach\XBeach.Library.dll", EntryPoint = "get4ddoublearray", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int get4ddoublearray(string name, ref double[,,] array, int len);
+        public static extern int get4ddoublearray(string name, ref double[,,,] array, int len);
 
         [DllImport(@".\XBeach\XBeach.Library.dll", EntryPoint = "get1dintarray", CallingConvention = CallingConvention.Cdecl)]
         public static extern int get1dintarray(string name, ref int[] array, int len);
