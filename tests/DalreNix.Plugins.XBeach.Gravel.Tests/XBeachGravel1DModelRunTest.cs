@@ -113,6 +113,7 @@ namespace DalreNix.Plugins.XBeach.Gravel.Tests
             Assert.Contains("Time = 15 seconds", File.ReadAllLines(crossShore));
             Assert.Contains("-10;-1;1.6;1.6;1.5;1.7;0.1;", File.ReadAllLines(crossShore));
             Assert.Contains(File.ReadAllLines(timeSeries), l => l.StartsWith("20;-1.1;1.7;"));
+            Assert.Contains(File.ReadAllLines(timeSeries), l => l.StartsWith(";;;;var;"));
             Assert.Contains("10;-3;2.4;0.9;", File.ReadAllLines(runup));
         }
 

@@ -159,7 +159,7 @@ namespace DalreNix.Plugins.XBeach.Common.IO.Export
                 // the aggregate columns stay aligned.
                 if (timeValues.Length <= i)
                 {
-                    outputLine += (';' + new string(';', model.GlobalOutputVariables.Count() + 1) + ';');
+                    outputLine += (';' + new string(';', model.GlobalOutputVariables.Count() + 1));
 
                 } 
                 else
