@@ -78,7 +78,15 @@ namespace DalreNix.Plugins.XBeach.Common.IO.Export
 
             // Binaries are copied even after a failed write. Existing files of the same name are
             // overwritten.
-            CopyBinaries(targetPath);
+            try
+            {
+                CopyBinaries(targetPath);
+            }
+            catch (Exception exception)
+            {
+                result = false;
+                Log.ErrorFormat(Resources.XBeach1DModelExporterBase_Export_An_error_occurred_while_exporting_the_data_0, exception.Message);
+            }
 
             return result;
         }
