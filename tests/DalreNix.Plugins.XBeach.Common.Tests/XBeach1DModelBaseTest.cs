@@ -31,7 +31,7 @@ namespace DalreNix.Plugins.XBeach.Common.Tests
         [Fact]
         public void InputsAndOutputTimeStepsAreKeptInDataItemsByTag()
         {
-            var model = new XBeachGravel1DModel();
+            var model = new XBeachGravel1DModel { SuspendClearOutputOnInputChange = true };
             var bathymetry = new Transect(new[] { 0.0, 10.0 }, new[] { -1.0, 1.0 });
 
             model.Bathymetry = bathymetry;
@@ -51,12 +51,13 @@ namespace DalreNix.Plugins.XBeach.Common.Tests
             model.XBeachOutputNetCdfStore = new XBeachNetCdfOutputFunctionStore(path);
 
             model.Tide[100.0] = 1.6;
-            Assert.NotNull(model.XBeachOutputNetCdfStore);
-
-            model.SuspendClearOutputOnInputChange = false;
-            model.Tide[200.0] = 1.6;
             Assert.Null(model.XBeachOutputNetCdfStore);
             Assert.Null(model.Bathymetry);
+
+            model.XBeachOutputNetCdfStore = new XBeachNetCdfOutputFunctionStore(path);
+            model.SuspendClearOutputOnInputChange = true;
+            model.Tide[200.0] = 1.6;
+            Assert.NotNull(model.XBeachOutputNetCdfStore);
         }
 
         [Fact]

@@ -129,10 +129,14 @@ namespace DalreNix.Plugins.XBeach.Gravel.Models
         {
             // The grid is rebuilt on every run from the current calculation profile, water level,
             // peak period and wave height, so a change to any of these alters the grid size and
-            // node positions.
+            // node positions. The grid is made from the inputs and is no input change itself, so
+            // setting it clears no output.
+            var suspend = SuspendClearOutputOnInputChange;
+            SuspendClearOutputOnInputChange = true;
             Bathymetry = XBeach1DModelBaseHelper.GenerateComputationGridAndBathymetry(ProfileDefinition.GetCalculationProfile(), 
                                                                                       this.GetWaterLevel(), this.GetPeakPeriod(), this.GetWaveHeight(),
                                                                                       GridOptimizationSettings);
+            SuspendClearOutputOnInputChange = suspend;
 
             // Topt is set to the longest peak period over all spectra; for a bimodal spectrum
             // the larger of its two periods counts, e.g. periods 8 and 12 give 12. Max throws if

@@ -269,6 +269,7 @@ namespace DalreNix.Plugins.XBeach.Common.Models
             // Called from the base constructor, so derived overrides run before their own
             // constructors have set their fields.
             InitializeParameters();
+            this.SuspendClearOutputOnInputChange = false;
             ((INotifyPropertyChanged)this).PropertyChanged += OnModelPropertyChanged;
         }
 

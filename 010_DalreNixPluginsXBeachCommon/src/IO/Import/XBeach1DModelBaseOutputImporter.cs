@@ -146,8 +146,12 @@ namespace DalreNix.Plugins.XBeach.Common.IO.Import
                 throw new InvalidOperationException("Unable to read the specified file as a valid xbeach output file");
             }
 
-            // The model's existing bathymetry is replaced by the imported initial profile.
+            // The model's existing bathymetry is replaced by the imported initial profile. It comes
+            // with the output, so setting it clears no output.
+            var suspend = xbeach1DModelBase.SuspendClearOutputOnInputChange;
+            xbeach1DModelBase.SuspendClearOutputOnInputChange = true;
             xbeach1DModelBase.Bathymetry = new Transect(locationsX, locationsY);
+            xbeach1DModelBase.SuspendClearOutputOnInputChange = suspend;
 
             // attach netCDF store to Xbeach 1D Model
             xbeach1DModelBase.XBeachOutputNetCdfStore = functionStore;
