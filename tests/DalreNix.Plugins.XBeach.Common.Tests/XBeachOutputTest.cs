@@ -66,6 +66,11 @@ namespace DalreNix.Plugins.XBeach.Common.Tests
             Assert.Equal(new[] { -5.0, -4.0, -3.0, -4.0, -5.0 }, relative.Components.Single(c => c.Name == "x").GetValues<double>());
             var expected = new[] { 0.0, 5.0, 10.0, 15.0, 20.0 }.Select((t, i) => new[] { 2.0, 2.2, 2.4, 2.2, 2.0 }[i] - (1.5 + 0.2 * t / 1200));
             Assert.Equal(expected, relative.Components.Single(c => c.Name == "zs").GetValues<double>(), new ToleranceComparer());
+
+            model.Tide.UseConstantWaterLevel = true;
+            model.Tide.WaterLevel = 1.0;
+            model.XBeachOutputNetCdfStore = new XBeachNetCdfOutputFunctionStore(XBeachOutputFile.Write(directory.Path));
+            Assert.Equal(new[] { 1.0, 1.2, 1.4, 1.2, 1.0 }, model.RunupOutput.RelativeRunup.Components.Single(c => c.Name == "zs").GetValues<double>(), new ToleranceComparer());
         }
 
         [Fact]

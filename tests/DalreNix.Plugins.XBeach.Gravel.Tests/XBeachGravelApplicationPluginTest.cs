@@ -100,6 +100,22 @@ namespace DalreNix.Plugins.XBeach.Gravel.Tests
             Assert.Equal(model.Bathymetry.NumPoints, File.ReadAllText(Path.Combine(directory.Path, parameters["xfile"])).Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Length);
             Assert.Equal("0   1.50   0.00", File.ReadAllLines(Path.Combine(directory.Path, "tide.txt")).First());
             Assert.Contains("Hm0      = 3.0", File.ReadAllLines(Path.Combine(directory.Path, "waves1.bnd")));
+            Assert.Contains(model.Bathymetry.XMinimal.ToString(CultureInfo.InvariantCulture) + " 0", File.ReadAllLines(Path.Combine(directory.Path, "params.txt")));
+
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("nl-NL");
+            try
+            {
+                var commaDirectory = Directory.CreateDirectory(Path.Combine(directory.Path, "comma")).FullName;
+                Assert.True(exporter.Export(model, Path.Combine(commaDirectory, "params.txt")));
+                Func<string, string[]> settings = d => File.ReadAllLines(Path.Combine(d, "params.txt")).Where(l => !l.StartsWith("%")).ToArray();
+                Assert.Equal(settings(directory.Path), settings(commaDirectory));
+                Assert.Equal(File.ReadAllLines(Path.Combine(directory.Path, "tide.txt")), File.ReadAllLines(Path.Combine(commaDirectory, "tide.txt")));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

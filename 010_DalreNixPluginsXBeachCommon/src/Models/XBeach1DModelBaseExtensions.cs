@@ -553,7 +553,7 @@ namespace DalreNix.Plugins.XBeach.Common.Models
                         offShoreValue = (double) depVar.Values[i];
                         // The back column depends on BackBoundaryType.
                         backValue = GetBackWaterLevel(model.Tide, offShoreValue, model.Bathymetry);
-                        writer.WriteLine("{0}   {1}   {2}", time, offShoreValue.ToString("0.00####", CultureInfo.InvariantCulture),
+                        writer.WriteLine("{0}   {1}   {2}", time.ToString(CultureInfo.InvariantCulture), offShoreValue.ToString("0.00####", CultureInfo.InvariantCulture),
                                          backValue.ToString("0.00####", CultureInfo.InvariantCulture));
                     }
 
@@ -666,7 +666,7 @@ namespace DalreNix.Plugins.XBeach.Common.Models
                 // A single runup gauge is placed at the smallest x when a rugdepth parameter
                 // exists.
                 writer.WriteLine("nrugauge  = 1");
-                writer.WriteLine("{0} 0", model.Bathymetry.XMinimal);
+                writer.WriteLine("{0} 0", model.Bathymetry.XMinimal.ToString(CultureInfo.InvariantCulture));
                 writer.WriteLine(" ");
             }
         }
@@ -748,7 +748,7 @@ namespace DalreNix.Plugins.XBeach.Common.Models
                 // The tide is evaluated at the output time in seconds, which assumes the first
                 // tide argument is in seconds from StartTime. This matches the time column written
                 // to tide.txt.
-                yValues[i] = valueList[i] -  model.Tide.Evaluate<double>(new VariableValueFilter<double>(model.Tide.Arguments[0], dateList[i]));
+                yValues[i] = valueList[i] - (model.Tide.UseConstantWaterLevel ? model.Tide.WaterLevel : model.Tide.Evaluate<double>(new VariableValueFilter<double>(model.Tide.Arguments[0], dateList[i])));
             }
 
             // create a new function that will include all the gathered data
@@ -793,8 +793,8 @@ namespace DalreNix.Plugins.XBeach.Common.Models
             // minima for 150 * peak period, and above 75 * peak period
             double meanPeriod = model.GetMeanPeriod();
             // Example: a mean period of 10 s gives windows of at most 1500 s and requires at least
-            // 750 s of data. A mean period of 0 makes minPeriod 0 and defaultPeriod 0, so the
-            // window count becomes infinite or NaN.
+            // 750 s of data. A mean period of 0 makes minPeriod 0 and defaultPeriod 0, so no
+            // windows are computed.
             double defaultPeriod = 150 * meanPeriod;
             double minPeriod = 75 * meanPeriod;
             // Max and Min throw on an empty list, which happens when no valid zs sample was found.
@@ -841,7 +841,7 @@ namespace DalreNix.Plugins.XBeach.Common.Models
             double meanPeriod = model.GetMeanPeriod();
             double defaultPeriod = 150 * meanPeriod;
             double minPeriod = 75 * meanPeriod;
-            double timeLength = xList.Max() - xList.Min();
+            double timeLength = xList.Count > 0 ? xList.Max() - xList.Min() : 0.0;
             if (timeLength < minPeriod)
             {
                 Log.Warn(Resources.XBeach1DModelBaseExtensions_Time_series_is_not_long_enough_to_compute_runup_statistics);
@@ -885,6 +885,10 @@ namespace DalreNix.Plugins.XBeach.Common.Models
             // count up. Example: timeLength 5000 s and defaultPeriod 1500 s give runs 3.33, so 4
             // windows of 1250 s each. An exact multiple keeps the floor, so 3000 s over 1500 s
             // gives 2 windows.
+            if (!(defaultPeriod > 0))
+            {
+                return;
+            }
             double runs = (timeLength/defaultPeriod);
             double floor = Math.Floor(timeLength / defaultPeriod);
             if (runs - floor > 0)
@@ -892,14 +896,14 @@ namespace DalreNix.Plugins.XBeach.Common.Models
                 floor++;
             }
 
-            // Windows start at time zero, not at times.Min(), so samples outside [0, timeLength)
-            // fall into no window. The last sample at exactly timeLength is also excluded because
-            // the upper bound is exclusive.
+            // Windows start at the first sample time. The last sample, at the end of the series, is
+            // excluded because the upper bound is exclusive.
             double defaultTimeLength = timeLength / floor;
+            double startTime = times.Min();
             for (int i = 0; i < floor; i++)
             {
-                double startPeriod = i*defaultTimeLength;
-                double endPeriod = i*defaultTimeLength + defaultTimeLength;
+                double startPeriod = startTime + i*defaultTimeLength;
+                double endPeriod = startTime + i*defaultTimeLength + defaultTimeLength;
 
                 // Each statistic is stamped at its window midpoint. Example: window 2 of 1250 s
                 // spans 1250 to 2500 s and is stamped at 1875 s after StartTime.
