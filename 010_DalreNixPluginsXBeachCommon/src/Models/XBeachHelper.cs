@@ -48,7 +48,7 @@ namespace DalreNix.Plugins.XBeach.Common.Models
             // monotone rising series.
             var maxValue = relevantMaxima[0].Value;
             double timeOfMaxValue = times[relevantMaxima[0].Index];
-            int indexMax = 1;
+            int indexMax = relevantMaxima[0].Index;
             for (int currentIndex = 1; currentIndex < relevantMaxima.Length; currentIndex++)
             {
                 double currentValue = relevantMaxima[currentIndex].Value;
@@ -60,7 +60,7 @@ namespace DalreNix.Plugins.XBeach.Common.Models
                     // representative time after the current peak, or when the series drops below
                     // the mean between them. Otherwise only the larger of the two is kept.
                     if (currentTime >= timeOfMaxValue + tRepresentativeHalf
-                        || validZvalues.Skip(indexMax).Take(currentIndexValue - indexMax).Any(v => v < zValueAverage))
+                        || zValues.Skip(indexMax).Take(currentIndexValue - indexMax).Any(v => v < zValueAverage))
                     {
                         filteredMaxima.Add(maxValue);
                         maxValue = currentValue;
