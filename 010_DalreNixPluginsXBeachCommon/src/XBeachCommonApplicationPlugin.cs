@@ -82,8 +82,9 @@ namespace DalreNix.Plugins.XBeach.Common
             var allModelNames = allXBeachModels
                 .Select(m => m.Name)
                 .Distinct()
-                .ToDictionary(name => Path.Combine(Application.ProjectDataDirectory, name.Replace(' ', '_') + "_output"),
-                              name => allXBeachModels.FirstOrDefault(m => m.Name == name));
+                .GroupBy(name => Path.Combine(Application.ProjectDataDirectory, name.Replace(' ', '_') + "_output"))
+                .ToDictionary(g => g.Key,
+                              g => allXBeachModels.FirstOrDefault(m => m.Name == g.First()));
 
             // With no models in the project nothing is cleaned up, so output folders survive while
             // the project is empty.
