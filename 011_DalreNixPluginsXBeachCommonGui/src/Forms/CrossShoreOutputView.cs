@@ -107,6 +107,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
                     CurrentCrossShorePosition = Model.Bathymetry.XMinimal;
                 
                 RefreshTimes();
+                plottedTime = DateTime.MaxValue;
 
                 // A time selection already made is kept; only a missing selection defaults to the
                 // first output time.
@@ -574,8 +575,10 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
             var zbFunction = Model.GlobalOutputVariables.FirstOrDefault(v => v.Name == "zb");
             var timeArgument = GetArgumentByName(Model.GlobalOutputVariables.First(), "Time");
 
-            var yValues = zbFunction.GetValues<double>(new VariableValueFilter<DateTime>(timeArgument, Times.First())).ToArray();
-            for (int i = 0; i < xValues.Length; i++)
+            var yValues = zbFunction == null
+                              ? new double[0]
+                              : zbFunction.GetValues<double>(new VariableValueFilter<DateTime>(timeArgument, Times.First())).ToArray();
+            for (int i = 0; i < xValues.Length && yValues.Length == xValues.Length; i++)
             {
                 // NaN becomes null so the line breaks there instead of plotting a NaN.
                 initialProfileLineSeries.Add(xValues[i], double.IsNaN(yValues[i]) ? (double?) null : yValues[i]);
@@ -821,9 +824,9 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
             // RefreshTimeDependentData lets the next call redraw even at the same time step.
             plottedTime = DateTime.MaxValue;
 
-            // A selection holding the default date is reset to the first output time, so the
-            // snapping in RefreshTimeDependentData can find a time.
-            if ((TimeSelectionStart.HasValue && TimeSelectionStart.Value == default(DateTime)) && Times.Any())
+            // A missing selection or one holding the default date is reset to the first output
+            // time, so the snapping in RefreshTimeDependentData can find a time.
+            if ((!TimeSelectionStart.HasValue || TimeSelectionStart.Value == default(DateTime)) && Times.Any())
                 TimeSelectionStart = Times.First();
             RefreshView();
 
