@@ -129,11 +129,11 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 
             if (!double.IsNaN(currentPosition) && crossShorePositions.Any(p => Math.Abs(p - currentPosition) < 1e-08))
             {
-                listBoxCrossShorePositions.SelectedIndex = crossShorePositions.Any() ? 0 : -1;
+                listBoxCrossShorePositions.SelectedIndex = Array.FindIndex(crossShorePositions, p => Math.Abs(p - currentPosition) < 1e-08);
             }
             else
             {
-                listBoxCrossShorePositions.SelectedItem = currentPosition;
+                listBoxCrossShorePositions.SelectedIndex = crossShorePositions.Any() ? 0 : -1;
             }
         }
 
@@ -157,11 +157,16 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
                 return new double[0];
             }
             var pointTypes = pointTypesFunction.Components[0].GetValues<double>().ToArray();
+            var outputTimes = GetArgumentValues<DateTime>(variable, "Time").ToArray();
+            if (outputTimes.Length == 0)
+            {
+                return new double[0];
+            }
 
             // The xz coordinates are read at the earliest time step only. Each point's position is
             // taken as fixed over the run.
             var xValues = ((IFunction)variable).GetValues<double>(new VariableValueFilter<DateTime>(GetArgumentByName(variable, "Time"),
-                GetArgumentValues<DateTime>(variable, "Time").ToArray().Min())).ToArray();
+                outputTimes.Min())).ToArray();
             // Only positions whose point type is zero are offered. If the point-type count and the
             // xz count differ, the positions cannot be paired, so the list is empty.
             return pointTypes.Length == xValues.Length ? xValues.Where((t, i) => Math.Abs(pointTypes[i]) < 1e-06).ToArray() : new double[0];
@@ -385,6 +390,10 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
                 return;
             }
             var times = GetArgumentValues<DateTime>(variable, "Time").ToArray();
+            if (times.Length == 0)
+            {
+                return;
+            }
 
             var xValues = ((IFunction)variable).GetValues<double>(new VariableValueFilter<DateTime>(GetArgumentByName(variable, "Time"),
                 times.Min())).ToArray();
