@@ -315,7 +315,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 
             // Only snaps when the bathymetry has coordinates. Otherwise an off-grid value is
             // returned unchanged.
-            if (Model.Bathymetry.XCoordinates.Any() && xValues.All(x => Math.Abs(x - xValue) > 1e-8))
+            if (Model.Bathymetry != null && Model.Bathymetry.XCoordinates.Any() && xValues.All(x => Math.Abs(x - xValue) > 1e-8))
             {
                 return xValues.Last(x => x < xValue);
             }
@@ -703,7 +703,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 
             if (double.IsNaN(currentDx) || double.IsNaN(currentTransectMaximum) || double.IsNaN(currentTransectMinimum))
             {
-                SetCurrentXValue(transect.XMinimal, false);
+                SetCurrentXValue(transect == null ? 0 : transect.XMinimal, false);
             }
             else
             {
