@@ -30,6 +30,8 @@ namespace SharpMap.Layers
                 }
 
                 curviLinearGrid = value;
+                renderableGrid = null;
+                envelope = null;
 
                 if (curviLinearGrid != null)
                 {
@@ -61,8 +63,8 @@ namespace SharpMap.Layers
 
         protected override IRenderableGrid GetRenderableGrid()
         {
-            // Built once from the coverage and cached. Assigning a new coverage does not clear
-            // this cache; only the IsEditing/CoordinateSystem handler below does.
+            // Built once from the coverage and cached. Assigning a new coverage or the
+            // IsEditing/CoordinateSystem handler below clears this cache.
             return renderableGrid ?? (renderableGrid = new CurvilinearRenderableGrid(CurviLinearGrid));
         }
 
