@@ -78,7 +78,10 @@ namespace SharpMap.Layers
             {
                 if (value == null)
                 {
-                    samples = null;
+                    base.DataSource = null;
+                    samples = new List<IPointValue>();
+                    minValue = maxValue = null;
+                    envelope = null; // invalidate envelope
                 }
                 else
                 {
@@ -98,6 +101,8 @@ namespace SharpMap.Layers
                         // same source is assigned again.
                         base.DataSource.FeaturesChanged -= DataSourceOnFeaturesChanged;
                         samples = base.DataSource.Features.Cast<IPointValue>().ToList();
+                        minValue = maxValue = null;
+                        envelope = null; // invalidate envelope
                         base.DataSource.FeaturesChanged += DataSourceOnFeaturesChanged;
                     }
 
