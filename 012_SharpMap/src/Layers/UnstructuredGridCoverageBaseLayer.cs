@@ -226,7 +226,7 @@ namespace SharpMap.Layers
             {
                 // The flag is cleared before UpdateTheme so the theme read inside UpdateTheme does
                 // not rebuild again.
-                if (updateThemeRequired)
+                if (updateThemeRequired && coverage != null)
                 {
                     updateThemeRequired = false;
 
@@ -234,8 +234,7 @@ namespace SharpMap.Layers
                     // 200000 vertices.
                     if (!OptimizeRendering)
                     {
-                        // GetGrid can return null here if Coverage was cleared after the flag was
-                        // set.
+                        // GetGrid does not return null here, as a coverage is set.
                         OptimizeRendering = GetGrid().Vertices.Count > 200000;
                     }
 
