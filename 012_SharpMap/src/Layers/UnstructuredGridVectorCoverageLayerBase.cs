@@ -145,7 +145,7 @@ namespace SharpMap.Layers
             var maxMedian = Math.Sqrt(Math.Pow(envelope.Width, 2) + Math.Pow(envelope.Height, 2));
 
             // normalize maxMagnitude
-            if (maxMagnitude > 0) maxMagnitude = VectorScale / (maxMagnitude * maxMedian * 10);
+            if (maxMagnitude > 0) maxMagnitude = maxMedian / (maxMagnitude * VectorScale);
 
             int n = GetPointCount(grid);
             for (int i = 0; i < n; i++)
