@@ -54,12 +54,12 @@ namespace SharpMap.Rendering
         {
             SwitchToGdi();
 
-            DisposeLastPen();
             // The Win32 pen ignores alpha, so any transparency in the colour is lost.
-            lastPenPtr = CreatePen(0, 1, (uint)ColorTranslator.ToWin32(c));
-            // Selecting the new pen replaces the old one in the DC before the old one is deleted
-            // on the next call.
-            SelectObject(hdc, (IntPtr)lastPenPtr);
+            var newPenPtr = CreatePen(0, 1, (uint)ColorTranslator.ToWin32(c));
+            // Selecting the new pen replaces the old one in the DC before the old one is deleted.
+            SelectObject(hdc, newPenPtr);
+            DisposeLastPen();
+            lastPenPtr = newPenPtr;
         }
 
         public void SetFillColor(Color c)
@@ -199,6 +199,8 @@ namespace SharpMap.Rendering
             // While the HDC is held, GDI+ calls on this graphics object fail, so every GDI+ method
             // switches back first.
             hdc = graphics.GetHdc();
+            if (lastPenPtr != IntPtr.Zero)
+                SelectObject(hdc, lastPenPtr);
         }
 
         private void SwitchToGdiPlus()
