@@ -19,7 +19,7 @@ namespace SharpMap.Rendering
         public int FixedPixelSizeOfElements
         {
             // This matches the 12-pixel dot drawn below in pixels per element for thinning.
-            get { return 6; }
+            get { return 12; }
         }
 
         public bool ReduceValuesAsWell
