@@ -108,7 +108,7 @@ namespace SharpMap.SpatialOperations
                     points.Add(new PointValue {X = startCoord.X, Y = startCoord.Y, Value = DefaultValue});
 
                     var length = startCoord.Distance(endCoord);
-                    if (length>DesiredSampleSpacing)
+                    if (DesiredSampleSpacing > 0 && length>DesiredSampleSpacing)
                     {
                         //add sample 
                         var howMany = Math.Ceiling((length - DesiredSampleSpacing) / DesiredSampleSpacing);
