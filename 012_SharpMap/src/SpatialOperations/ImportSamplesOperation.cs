@@ -16,6 +16,7 @@ namespace SharpMap.SpatialOperations
     {
         private string filePath;
         private string currentDirectory;
+        private string copiedFilePath;
         
         private ICoordinateSystem sourceCoordinateSystem;
 
@@ -74,12 +75,16 @@ namespace SharpMap.SpatialOperations
         public virtual void SwitchToDirectory(string newDirectory)
         {
             //copy file to the new location
+            copiedFilePath = null;
             CopyTo(newDirectory);
             //new filepath is relative to this
-            if(!FileUtils.PathIsRelative(FilePath))
+            if (copiedFilePath != null)
             {
-                // A rooted path becomes just its file name, matching where CopyTo placed it. If
-                // CopyTo had to add a "(n)" suffix, this name still points at the unsuffixed file.
+                FilePath = copiedFilePath;
+            }
+            else if(!FileUtils.PathIsRelative(FilePath))
+            {
+                // A rooted path becomes just its file name, matching where CopyTo placed it.
                 FilePath = Path.GetFileName(FilePath);
             }
             CurrentDirectory = newDirectory;
@@ -132,6 +137,9 @@ namespace SharpMap.SpatialOperations
             }
 
             File.Copy(FullPath, str);
+            copiedFilePath = FileUtils.PathIsRelative(filePath)
+                                 ? Path.Combine(Path.GetDirectoryName(filePath), Path.GetFileName(str))
+                                 : Path.GetFileName(str);
         }
 
         /// <summary>
