@@ -283,14 +283,15 @@ namespace SharpMap.SpatialOperations
                 {
                     UnstructuredGrid targetGrid = cellCov.Grid;
                     int size = targetGrid.Cells.Count;
-                    targetXArray = new double[size, 6];
-                    targetYArray = new double[size, 6];
+                    int cols = Math.Max(6, targetGrid.Cells.Select(c => c.VertexIndices.Length).DefaultIfEmpty(0).Max());
+                    targetXArray = new double[size, cols];
+                    targetYArray = new double[size, cols];
                     targetSizes = new int[size];
                     for (var i = 0; i < size; i++)
                     {
                         var cell = targetGrid.Cells[i];
                         var colsize = cell.VertexIndices.Length;
-                        for (var j = 0; j < 6; j++)
+                        for (var j = 0; j < cols; j++)
                         {
                             if (j < colsize)
                             {
@@ -300,9 +301,8 @@ namespace SharpMap.SpatialOperations
                             }
                             else
                             {
-                                // Cells with fewer than six vertices are padded with zeros. Only
-                                // the first targetSizes[i] columns are meaningful, and a cell with
-                                // more than six vertices keeps only its first six.
+                                // Cells with fewer vertices than the row width are padded with
+                                // zeros. Only the first targetSizes[i] columns are meaningful.
                                 targetXArray[i, j] = 0;
                                 targetYArray[i, j] = 0;
                             }
