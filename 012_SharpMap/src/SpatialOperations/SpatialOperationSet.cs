@@ -114,7 +114,7 @@ namespace SharpMap.SpatialOperations
                     }
                     return null;
                 }
-                return Inputs[0].Provider.CoordinateSystem;
+                return Inputs[0].Provider != null ? Inputs[0].Provider.CoordinateSystem : null;
             }
             set
             {
