@@ -3,11 +3,12 @@
  * a plain state from its input (the bed as read, the water level from the tide, a runup gauge
  * from tide and waves), with no hydrodynamics, groundwater or morphology.
  *
- * It exports the seven entry points that XBeachApi (010 src/Api/XBeachApi.cs) calls, reads
- * params.txt and the files it names from the current directory, writes xboutput.nc (netCDF classic
- * 64-bit offset) in the layout the reading code expects, and reports through the registered
- * callback and XBLog.txt / XBWarning.txt / XBError.txt. Single-threaded, static state; init may be
- * called again for every run.
+ * It exports the seven entry points that XBeachApi
+ * (DalreNix.Plugins.XBeach.Common/src/Api/XBeachApi.cs) calls, reads params.txt and the files it
+ * names from the current directory, writes xboutput.nc (netCDF classic 64-bit offset) in the
+ * layout the reading code expects, and reports through the registered callback and XBLog.txt /
+ * XBWarning.txt / XBError.txt. Single-threaded, static state; init may be called again for every
+ * run.
  *
  * Build: gcc -shared -fPIC -O2 -o libXBeach.Library.so xbeach.c -lnetcdf -lm
  */

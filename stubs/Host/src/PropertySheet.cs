@@ -1,8 +1,9 @@
 // A plain stand-in for the framework's host application, not the host itself: what the property
 // grid is given. Mono 6.8's PropertyGrid shows nothing at all when a property's category has the
-// same text as the property's name (as in 011 WaveInputListProperties: category and name
-// "Spectra"); for such a property sheet the grid gets this wrapper, which passes every property
-// through and only makes such a category differ by a trailing space.
+// same text as the property's name (as in DalreNix.Plugins.XBeach.Common.Gui's
+// WaveInputListProperties: category and name "Spectra"); for such a property sheet the grid gets
+// this wrapper, which passes every property through and only makes such a category differ by a
+// trailing space.
 using System;
 using System.ComponentModel;
 using System.Linq;
