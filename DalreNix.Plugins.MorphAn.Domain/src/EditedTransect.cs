@@ -38,7 +38,7 @@ namespace DalreNix.Plugins.MorphAn.Domain
         /// Copy constructor behind Clone; the base copy re-sorts the coordinates, then the edit
         /// metadata is carried over instead of being reset to now and empty.
         /// </summary>
-        private EditedTransect(EditedTransect other) : base((ITransect)other)
+        private EditedTransect(EditedTransect other) : base(other)
         {
             ActionDate = other.ActionDate;
             ActionType = other.ActionType;

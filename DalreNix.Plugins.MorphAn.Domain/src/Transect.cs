@@ -106,7 +106,7 @@ namespace DalreNix.Plugins.MorphAn.Domain
         /// <returns>The created clone</returns>
         public virtual ITransect Clone()
         {
-            return new Transect((ITransect)this);
+            return new Transect(this);
         }
 
         object ICloneable.Clone()

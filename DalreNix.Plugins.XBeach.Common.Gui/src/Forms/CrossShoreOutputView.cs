@@ -476,12 +476,12 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 
             var timeArgument = GetArgumentByName(Model.RunupGauge, "Time");
             // With no value at this time, FirstOrDefault gives 0, and a point is still added.
-            var xPointToDraw = ((IFunction) runupXPosComponent)
+            var xPointToDraw = runupXPosComponent
                                   .GetValues(new VariableValueFilter<DateTime>(timeArgument, currentTime)) //selected at one time
                                   .OfType<double>()
                                   .FirstOrDefault();
 
-            var yPointToDraw = ((IFunction) runupYPosComponent)
+            var yPointToDraw = runupYPosComponent
                                   .GetValues(new VariableValueFilter<DateTime>(timeArgument, currentTime)) //selected at one time
                                   .OfType<double>()
                                   .FirstOrDefault();
@@ -504,13 +504,13 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
             if (heightFunction == null || zsFunction == null)
                 return;
 
-            var yValues = ((IFunction)zsFunction.Components[0])
+            var yValues = zsFunction.Components[0]
                 .GetValues(new VariableIndexFilter(
                                GetArgumentByName(zsFunction, "Time"), currentTimeIndex))
                 .OfType<double>()
                 .ToList();
 
-            var heightValues = ((IFunction)heightFunction.Components[0])
+            var heightValues = heightFunction.Components[0]
                 .GetValues(new VariableIndexFilter(
                                GetArgumentByName(heightFunction, "Time"), currentTimeIndex))
                 .OfType<double>()
@@ -581,7 +581,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
             for (int i = 0; i < xValues.Length && yValues.Length == xValues.Length; i++)
             {
                 // NaN becomes null so the line breaks there instead of plotting a NaN.
-                initialProfileLineSeries.Add(xValues[i], double.IsNaN(yValues[i]) ? (double?) null : yValues[i]);
+                initialProfileLineSeries.Add(xValues[i], double.IsNaN(yValues[i]) ? null : yValues[i]);
             }
 
             if (Model != null && Model.Structure != null)
@@ -593,7 +593,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
                 {
                     structureLineSeries.Add(structureXValues[i],
                                             double.IsNaN(structureYValues[i])
-                                                ? (double?) null
+                                                ? null
                                                 : structureYValues[i]);
                 }
             }
@@ -623,7 +623,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
             var chartSeries = GetSeries<LineChartSeries>(key);
             chartSeries.Clear();
 
-            var values = ((IFunction) variable).GetValues().OfType<double>().ToArray();
+            var values = variable.GetValues().OfType<double>().ToArray();
 
             // Mean results not sampled on the cross-shore grid are skipped, not drawn misaligned.
             if (xValues.Length != values.Length)
@@ -631,7 +631,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 
             for (var i = 0; i < xValues.Length; i++)
             {
-                chartSeries.Add(xValues[i], double.IsNaN(values[i]) ? (double?) null : values[i]);
+                chartSeries.Add(xValues[i], double.IsNaN(values[i]) ? null : values[i]);
             }
         }
 
@@ -663,14 +663,14 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 
             // Min and max are read at the last output time; if there are no output times, the
             // model stop time is used instead.
-            var stopTime = Times.Any() ? Times.Max() : ((TimeDependentModelBase) Model).StopTime;
+            var stopTime = Times.Any() ? Times.Max() : Model.StopTime;
             var minComponent = variable.Components.First(c => c.Name == "min");
             var minTimeArgument = GetArgumentByName(minComponent, "Time");
-            var minValues = ((IFunction) minComponent).GetValues(new VariableValueFilter<DateTime>(minTimeArgument, stopTime)).OfType<double>().ToArray();
+            var minValues = minComponent.GetValues(new VariableValueFilter<DateTime>(minTimeArgument, stopTime)).OfType<double>().ToArray();
 
             var maxComponent = variable.Components.First(c => c.Name == "max");
             var maxTimeArgument = GetArgumentByName(maxComponent, "Time");
-            var maxValues = ((IFunction)maxComponent).GetValues(new VariableValueFilter<DateTime>(maxTimeArgument, stopTime)).OfType<double>().ToArray();
+            var maxValues = maxComponent.GetValues(new VariableValueFilter<DateTime>(maxTimeArgument, stopTime)).OfType<double>().ToArray();
 
             // A min or max result whose length differs from the cross-shore grid leaves the range
             // polygon empty.
@@ -680,13 +680,13 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
             for (int i = 0; i < xValues.Length; i++)
             {
                 if(minValues.Length == xValues.Length)
-                chartSeries.Add(xValues[i], double.IsNaN(minValues[i]) ? (double?)null : minValues[i]);
+                chartSeries.Add(xValues[i], double.IsNaN(minValues[i]) ? null : minValues[i]);
             }
             // Max values are added in reverse after the min values, so the min/max range forms one
             // closed outline instead of a zigzag.
             for (int i = xValues.Length - 1; i > -1; i--)
             {
-                chartSeries.Add(xValues[i], double.IsNaN(maxValues[i]) ? (double?)null : maxValues[i]);
+                chartSeries.Add(xValues[i], double.IsNaN(maxValues[i]) ? null : maxValues[i]);
             }
 
         }
@@ -766,7 +766,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
             var chartSeries = GetSeries<LineChartSeries>(key);
             chartSeries.Clear();
 
-            var values = ((IFunction) variable.Components[0])
+            var values = variable.Components[0]
                              .GetValues(new VariableIndexFilter(
                                             GetArgumentByName(variable, "Time"), currentTimeIndex))
                              .OfType<double>()
@@ -778,7 +778,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 
             for (var i = 0; i < xValues.Length; i++)
             {
-                chartSeries.Add(xValues[i], double.IsNaN(values[i]) ? (double?)null : values[i]);
+                chartSeries.Add(xValues[i], double.IsNaN(values[i]) ? null : values[i]);
             }
         }
 

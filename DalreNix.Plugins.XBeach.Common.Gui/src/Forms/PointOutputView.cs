@@ -165,7 +165,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
 
             // The xz coordinates are read at the earliest time step only. Each point's position is
             // taken as fixed over the run.
-            var xValues = ((IFunction)variable).GetValues<double>(new VariableValueFilter<DateTime>(GetArgumentByName(variable, "Time"),
+            var xValues = variable.GetValues<double>(new VariableValueFilter<DateTime>(GetArgumentByName(variable, "Time"),
                 outputTimes.Min())).ToArray();
             // Only positions whose point type is zero are offered. If the point-type count and the
             // xz count differ, the positions cannot be paired, so the list is empty.
@@ -395,7 +395,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
                 return;
             }
 
-            var xValues = ((IFunction)variable).GetValues<double>(new VariableValueFilter<DateTime>(GetArgumentByName(variable, "Time"),
+            var xValues = variable.GetValues<double>(new VariableValueFilter<DateTime>(GetArgumentByName(variable, "Time"),
                 times.Min())).ToArray();
             var pointTypes = pointTypesFunction.Components[0].GetValues<double>().ToArray();
             
@@ -433,7 +433,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
             }
             // Filtering the first component on one point index should leave one value per time
             // step. The length check below rejects the data when that does not hold.
-            var values = ((IFunction)(variable.Components[0])).GetValues<double>(new VariableValueFilter<Double>(GetArgumentByName(variable,"points"), foundIndex)).ToArray();
+            var values = variable.Components[0].GetValues<double>(new VariableValueFilter<Double>(GetArgumentByName(variable,"points"), foundIndex)).ToArray();
 
             if (times.Length != values.Length)
             {

@@ -446,7 +446,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
                 return double.NaN;
             }
 
-            var meanValues = ((IFunction) component).GetValues<double>(new VariableIndexFilter(
+            var meanValues = component.GetValues<double>(new VariableIndexFilter(
                                                                            GetArgumentByName(variable, "globalx"),
                                                                            xValueIndex)).ToArray();
 
@@ -543,7 +543,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
                 return;
             }
 
-            double[] fillVariableSeriesTimes = ((IFunction)variable.Components[0]).GetValues<double>(
+            double[] fillVariableSeriesTimes = variable.Components[0].GetValues<double>(
                                 new VariableIndexFilter(
                                     GetArgumentByName(variable, "globalx"),
                                     currentXValueIndex))
@@ -568,7 +568,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.Forms
             var argument = GetArgumentByName(variable, argumentName);
             if (argument != null)
             {
-                return ((IFunction) argument).GetValues<TArgumentValues>().ToArray();
+                return argument.GetValues<TArgumentValues>().ToArray();
             }
             return new TArgumentValues[0];
         }

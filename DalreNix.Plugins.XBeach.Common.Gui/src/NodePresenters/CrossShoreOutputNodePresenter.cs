@@ -41,7 +41,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.NodePresenters
             // DateTime.MaxValue entries are left out, times are sorted, then turned into seconds
             // since the model start for the list.
             var times =
-                ((IFunction) time).GetValues<DateTime>().Where(t => t != DateTime.MaxValue).OrderBy(t => t).Select(
+                time.GetValues<DateTime>().Where(t => t != DateTime.MaxValue).OrderBy(t => t).Select(
                         time1 => wrapper.Model.DateTime2Seconds(time1)).ToArray();
 
             // With no usable time there is nothing to pick from, so the dialog is not shown.

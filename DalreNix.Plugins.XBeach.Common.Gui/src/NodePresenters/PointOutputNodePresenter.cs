@@ -67,7 +67,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.NodePresenters
             if (pointsFunctionX == null) return false;
             var timeVariable = GetArgumentByName(pointsFunctionX, "Time");
             if (timeVariable == null) return false;
-            var times = ((IFunction) timeVariable).GetValues<DateTime>().ToArray();
+            var times = timeVariable.GetValues<DateTime>().ToArray();
 
             var pointTypes = pointTypesFunction.Components[0].GetValues<double>().ToArray();
 

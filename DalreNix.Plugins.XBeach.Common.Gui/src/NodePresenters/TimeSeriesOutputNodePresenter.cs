@@ -35,7 +35,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.NodePresenters
 
             // Values of 1e35 and above are dropped, so only real positions are offered, sorted
             // ascending for the pick list.
-            var allUniqueCrossShoreXCoords = ((IFunction) GetArgumentByName(outputWrapper.Model.GlobalOutputVariables.First(), "globalx"))
+            var allUniqueCrossShoreXCoords = GetArgumentByName(outputWrapper.Model.GlobalOutputVariables.First(), "globalx")
                     .GetValues<double>()
                     .Where(x => x < 1e35)
                     .OrderBy(x => x)

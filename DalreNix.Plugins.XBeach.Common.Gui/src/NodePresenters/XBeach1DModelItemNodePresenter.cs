@@ -70,7 +70,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.NodePresenters
                 // uses; it throws if that variable has no "Time" argument.
                 bool enabled = ExportEnabled(wrapper) && wrapper != null &&
                              wrapper.Model != null && wrapper.Model.GlobalOutputVariables.Any() &&
-                             ((IFunction) wrapper.Model.GlobalOutputVariables.First().Arguments.FirstOrDefault(a => a.Name == "Time")).GetValues<DateTime>().Any(t => t != DateTime.MaxValue);
+                             wrapper.Model.GlobalOutputVariables.First().Arguments.FirstOrDefault(a => a.Name == "Time").GetValues<DateTime>().Any(t => t != DateTime.MaxValue);
                 // Tag carries the tree node so the export handler can reach the wrapper.
                 menu.Items.Add(new ToolStripMenuItem("Export...", res.table_export, OnExportClicked)
                                    {

@@ -47,7 +47,7 @@ namespace DalreNix.Plugins.XBeach.Common.Gui.PropertyClasses
 
                 // Point types come from the first component of "pointtypes", one value per output
                 // point.
-                var pointTypes = (pointTypesFunction.Components[0] as IFunction).GetValues<double>().ToArray();
+                var pointTypes = pointTypesFunction.Components[0].GetValues<double>().ToArray();
                 // Positions are taken at the earliest time only; Min throws if the "Time" argument
                 // has no values.
                 var values = points.GetValues<double>(new VariableValueFilter<DateTime>(GetArgumentByName(points, "Time"), GetArgumentValues<DateTime>(points, "Time").ToArray().Min())).ToArray();

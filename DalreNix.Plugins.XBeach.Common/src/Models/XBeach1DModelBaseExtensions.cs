@@ -190,7 +190,7 @@ namespace DalreNix.Plugins.XBeach.Common.Models
                                              ICollection<double> times, IList<List<double>> valueLists, VariableValueFilter<double> filter = null)
         {
             // The function must have an argument named "Time", or this dereferences null.
-            var dates = ((IFunction)GetArgumentByName(function, "Time")).GetValues<DateTime>().ToArray();
+            var dates = GetArgumentByName(function, "Time").GetValues<DateTime>().ToArray();
 
             // if a requested component name not found return empty lists
             if (componentNames.Any(n => !function.Components.Any(c => c.Name == n)))
@@ -757,7 +757,7 @@ namespace DalreNix.Plugins.XBeach.Common.Models
             model.RunupOutput.RelativeRunup.Components.Add(new Variable<double>("zs"));
 
             // fill the arguments
-            ((IFunction)GetArgumentByName(model.RunupOutput.RelativeRunup, "Time")).SetValues(
+            GetArgumentByName(model.RunupOutput.RelativeRunup, "Time").SetValues(
                 dateList.Select(t => model.Seconds2DateTime(t)));
 
             // fill the components
@@ -811,7 +811,7 @@ namespace DalreNix.Plugins.XBeach.Common.Models
             Calculatez2PercentRunupPerPeriod(model, timeLength, xList.ToArray(), yList.ToArray(), dr2Indexes, r2Values, defaultPeriod, meanPeriod);
 
             // Set R2 TimeSeries out of indexes and values
-            ((IFunction)GetArgumentByName(model.RunupOutput.Z2PercentRunupRelative, "Time")).SetValues(dr2Indexes);
+            GetArgumentByName(model.RunupOutput.Z2PercentRunupRelative, "Time").SetValues(dr2Indexes);
             model.RunupOutput.Z2PercentRunupRelative.Components[0].SetValues(r2Values);
         }
 
@@ -854,7 +854,7 @@ namespace DalreNix.Plugins.XBeach.Common.Models
             Calculatez2PercentRunupPerPeriod(model, timeLength, xList.ToArray(), yList.ToArray(), dr2Indexes, r2Values, defaultPeriod, meanPeriod);
 
             // Set R2 TimeSeries out of indexes and values
-            ((IFunction)GetArgumentByName(model.RunupOutput.Z2PercentRunup, "Time")).SetValues(dr2Indexes);
+            GetArgumentByName(model.RunupOutput.Z2PercentRunup, "Time").SetValues(dr2Indexes);
             model.RunupOutput.Z2PercentRunup.Components[0].SetValues(r2Values);
         }
 

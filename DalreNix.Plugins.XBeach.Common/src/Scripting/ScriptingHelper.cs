@@ -22,7 +22,7 @@ namespace DalreNix.Plugins.XBeach.Common.Scripting
         public static Double[] GetValuesAtTime(IFunction function, DateTime time)
         {
             var timeFilter = new VariableValueFilter<DateTime>(GetArgumentByName(function, "Time"), time);
-            return ((IFunction)function.Components[0]).GetValues<Double>(new[] {timeFilter}).ToArray();
+            return function.Components[0].GetValues<Double>(new[] {timeFilter}).ToArray();
         }
 
         public static IVariable GetArgumentByName(IFunction variable, string name)

@@ -24,7 +24,7 @@ namespace DalreNix.Plugins.XBeach.Gravel.Gui.PropertyClasses
                 // a new descriptor is built on every read.
                 return new XBeachModelParametersCustomTypeDescriptor
                 {
-                    Data = (data.Owner as XBeachGravel1DModel) as XBeach1DModelBase
+                    Data = data.Owner as XBeachGravel1DModel
                 };
             }
         }

@@ -27,12 +27,12 @@ namespace ObraZo.Functions.Generic
 
         public object MaxValue
         {
-            get { return values.Count == 0 ? (object)null : values.Max(); }
+            get { return values.Count == 0 ? null : values.Max(); }
         }
 
         public object MinValue
         {
-            get { return values.Count == 0 ? (object)null : values.Min(); }
+            get { return values.Count == 0 ? null : values.Min(); }
         }
 
         public int Count

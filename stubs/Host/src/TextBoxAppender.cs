@@ -62,7 +62,7 @@ namespace XBeachG.Host
             }
             if (box.InvokeRequired)
             {
-                box.BeginInvoke((Action)(() => Write(box, loggingEvent, text)));
+                box.BeginInvoke(() => Write(box, loggingEvent, text));
             }
             else
             {

@@ -75,7 +75,7 @@ namespace XBeachG.Host
             }
             if (InvokeRequired)
             {
-                BeginInvoke((Action)Reload);
+                BeginInvoke(Reload);
                 return;
             }
             Reload();

@@ -75,7 +75,7 @@ namespace DalreNix.Plugins.XBeach.Common.IO.Export
 
 				// Times are converted to seconds from model start so they can be compared with
 				// OutputTime.
-				times = ((IFunction) timeArgument).GetValues<DateTime>().Select(t => model.DateTime2Seconds(t)).ToArray();
+				times = timeArgument.GetValues<DateTime>().Select(t => model.DateTime2Seconds(t)).ToArray();
 				// Takes the last stored time at or before OutputTime, so a request of 125 s with
 				// output every 60 s exports the 120 s step. Last throws if no step is at or before
 				// OutputTime.
@@ -87,7 +87,7 @@ namespace DalreNix.Plugins.XBeach.Common.IO.Export
 				if (!globalx.Any())
 				{
 					var globalxArgument = GetArgumentByName(variable, "globalx");
-					globalx = ((IFunction) globalxArgument).GetValues<double>().ToArray();
+					globalx = globalxArgument.GetValues<double>().ToArray();
 				}
 			}
 			var meanData = new List<List<double[]>>();

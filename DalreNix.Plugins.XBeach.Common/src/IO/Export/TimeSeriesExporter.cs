@@ -209,7 +209,7 @@ namespace DalreNix.Plugins.XBeach.Common.IO.Export
             var component = variable.Components.FirstOrDefault(c => c.Name == componentName);
             // A missing or empty component gives NaN, so a variable without a statistic still
             // fills its column.
-            return component == null || component.Values.Count == 0 ? Double.NaN : ((IFunction) component).GetValues<double>().First();
+            return component == null || component.Values.Count == 0 ? Double.NaN : component.GetValues<double>().First();
         }
 
         private static IUnit GetUnit(IFunction variable)

@@ -78,7 +78,7 @@ namespace ObraZo.Controls.Swf.Charting.Series
         private Brush CreateFill()
         {
             return useHatch
-                       ? (Brush)new HatchBrush(HatchStyle.BackwardDiagonal, Color, Color.Transparent)
+                       ? new HatchBrush(HatchStyle.BackwardDiagonal, Color, Color.Transparent)
                        : new SolidBrush(Color);
         }
     }

@@ -68,16 +68,16 @@ namespace ObraZo.Shell.Core.Workflow.DataItems
         {
             DataItems.CollectionChanged -= DataItemsCollectionChanged;
             DataItems.CollectionChanging -= DataItemsCollectionChanging;
-            ((INotifyPropertyChanged) DataItems).PropertyChanged -= DataItemListAdapterPropertyChanged;
-            ((INotifyPropertyChanging) DataItems).PropertyChanging -= DataItemListAdapterPropertyChanging;
+            DataItems.PropertyChanged -= DataItemListAdapterPropertyChanged;
+            DataItems.PropertyChanging -= DataItemListAdapterPropertyChanging;
         }
 
         private void SubscribeToDataItemList()
         {
             DataItems.CollectionChanged += DataItemsCollectionChanged;
             DataItems.CollectionChanging += DataItemsCollectionChanging;
-            ((INotifyPropertyChanged) DataItems).PropertyChanged += DataItemListAdapterPropertyChanged;
-            ((INotifyPropertyChanging) DataItems).PropertyChanging += DataItemListAdapterPropertyChanging;
+            DataItems.PropertyChanged += DataItemListAdapterPropertyChanged;
+            DataItems.PropertyChanging += DataItemListAdapterPropertyChanging;
         }
 
         private void DataItemListAdapterPropertyChanged(object sender, PropertyChangedEventArgs e)
