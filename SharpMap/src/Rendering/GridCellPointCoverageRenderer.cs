@@ -38,7 +38,7 @@ namespace SharpMap.Rendering
                 ICoordinate projectedCenter = projection(grid.GetCellCenter(cellIndex));
                 renderer.SetFillColor(theme.GetFillColor(values[cellIndex]));
                 // The diameter is fixed in pixels, so dots keep the same size at every zoom.
-                renderer.FillCircle(new PointF((float)projectedCenter.X, (float)projectedCenter.Y), 12);
+                renderer.FillCircle(new PointF((float)projectedCenter.X, (float)projectedCenter.Y), FixedPixelSizeOfElements);
             }
         }
     }
