@@ -38,10 +38,10 @@ namespace ObraZo.Units
             // throws. Values that implement ICloneable are copied deeply; any other value is
             // shared with the copy.
             var clone =(Parameter)Activator.CreateInstance(GetType());
+            clone.ValueType = ValueType;
             clone.DefaultValue = DefaultValue is ICloneable ? ((ICloneable)DefaultValue).Clone() : DefaultValue;
             clone.MinValidValue = MinValidValue is ICloneable ? ((ICloneable)MinValidValue).Clone() : MinValidValue;
             clone.MaxValidValue = MaxValidValue is ICloneable ? ((ICloneable)MaxValidValue).Clone() : MaxValidValue;
-            clone.ValueType = ValueType;
             clone.Value = Value is ICloneable ? ((ICloneable)Value).Clone() : Value;
             clone.Unit = Unit != null ? (IUnit)Unit.Clone() : null;
             clone.Enabled = Enabled;

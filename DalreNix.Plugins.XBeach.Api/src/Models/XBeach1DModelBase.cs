@@ -438,12 +438,15 @@ namespace DalreNix.Plugins.XBeach.Api.Models
         List<DateTime> GatherOutputTimes(TimeSpan timeStep)
         {
             var result = new List<DateTime>();
-            // A step of zero or less never advances t, so this loop does not end; every output
-            // time step must be positive. StopTime is included when the steps land on it exactly.
-            // For a one hour run with a 500 ms step this gives 7201 entries.
+            // A step of zero or less gives StartTime alone. StopTime is included when the steps
+            // land on it exactly. For a one hour run with a 500 ms step this gives 7201 entries.
             for (DateTime t = StartTime; t <= StopTime; t += timeStep)
             {
                 result.Add(t);
+                if (timeStep <= TimeSpan.Zero)
+                {
+                    break;
+                }
             }
             return result;
         }

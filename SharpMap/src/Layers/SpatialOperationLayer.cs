@@ -95,10 +95,10 @@ namespace SharpMap.Layers
 
         private static void SetDataToLayer(ILayer layer, IFeatureProvider featureProvider)
         {
-            layer.DataSource = featureProvider;
             // The name is captured before the data source changes, because assigning a new data
             // source can rename the layer; it is restored afterwards.
             string name = layer.Name;
+            layer.DataSource = featureProvider;
             // For a coverage layer whose provider yields coverages, the coverage is taken from
             // feature index 0.
             if (layer is ICoverageLayer && typeof(ICoverage).IsAssignableFrom(featureProvider.FeatureType))

@@ -64,16 +64,15 @@ namespace SharpMap.SpatialOperations
 
             InitialiseAccessDelegates(coverage, out locationTransform, out getCoverageValue, out setCoverageValue);
 
-            // The polygon pass and the point pass both run on the same coverage in sequence. A
-            // cell can therefore be rewritten twice, and the point pass sees the values left by
-            // the polygon pass, including any change made to cells outside the polygons.
+            // A cell is inside the mask when it lies in a polygon or at a mask point. With polygons,
+            // the polygon pass tests both, so each cell gets one of the two actions once; the point
+            // pass runs only when there are no polygons.
             if (Polygons.Any())
             {
                 ApplyPolygonMaskToCoverage(coverage, innerValuesAction, outerValuesAction, locationTransform,
                     getCoverageValue, setCoverageValue);
             }
-
-            if (Points.Any())
+            else if (Points.Any())
             {
                 ApplyPointMaskToCoverage(coverage, innerValuesAction, outerValuesAction, locationTransform,
                     getCoverageValue, setCoverageValue);
@@ -186,6 +185,7 @@ namespace SharpMap.SpatialOperations
                         }
                     }
                 }
+                isInPolygons = isInPolygons || Points.Any(p => EqualCoordinates(p.Coordinate, center));
 
                 if (actionCorrectedForFilter != null && isInPolygons)
                 {

@@ -72,8 +72,9 @@ namespace SharpMap.SpatialOperations
             cosAngle = Math.Cos(Math.PI * (Angle %360) /180);
             sinAngle = Math.Sin(Math.PI * (Angle %360) /180);
 
-            //determine the minimum and maximum x-value of the masks
-            List<double> xValues = Polygons.SelectMany(p => p.Coordinates).Select(c => c.X*cosAngle + c.Y*sinAngle).ToList();
+            //determine the minimum and maximum x-value of the masks (of its points when it has no polygons)
+            List<double> xValues = (Polygons.Any() ? Polygons.SelectMany(p => p.Coordinates) : Points.Select(p => p.Coordinate))
+                .Select(c => c.X*cosAngle + c.Y*sinAngle).ToList();
             minXValue = xValues.Min();
             maxXValue = xValues.Max();
 

@@ -27,6 +27,10 @@ namespace ObraZo.Shell.Core.Workflow.DataItems.ValueConverters
             {
                 return propertyName;
             }
+            protected set
+            {
+                propertyName = value;
+            }
         }
 
         public override double ConvertedValue

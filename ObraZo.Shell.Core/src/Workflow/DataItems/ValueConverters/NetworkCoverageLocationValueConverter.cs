@@ -56,5 +56,12 @@ namespace ObraZo.Shell.Core.Workflow.DataItems.ValueConverters
         }
 
         public override string Name { get; set; }
+
+        public override object DeepClone()
+        {
+            var converter = (NetworkCoverageLocationValueConverter)base.DeepClone();
+            converter.networkCoverage = networkCoverage;
+            return converter;
+        }
     }
 }
